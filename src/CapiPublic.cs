@@ -1,0 +1,260 @@
+/*
+ * The public face of Capi: one wrapper per entry point in InternalCapi, with the same name and
+ * parameters. The three text getters decode the native UTF-8 into a string. A wrapper whose
+ * delegate native code keeps for later calls holds it in mKept, so the garbage collector cannot
+ * reclaim it while native code may still call it; unbinding, freeing or replacing it lets it go.
+ */
+using System;
+using System.Collections.Generic;
+using Access.Interop;
+
+namespace Access
+{
+    public static partial class Capi
+    {
+        private static readonly Dictionary<string, Delegate> mKept = new Dictionary<string, Delegate>();
+
+        private static T Keep<T>(string aKey, T aDelegate) where T : Delegate
+        {
+            lock (mKept)
+                mKept[aKey] = aDelegate;
+            return aDelegate;
+        }
+
+        private static T Drop<T>(T aResult, params string[] aKeys)
+        {
+            lock (mKept)
+                foreach (string lKey in aKeys)
+                    mKept.Remove(lKey);
+            return aResult;
+        }
+
+        public static bool ArtInitialize(UInt16 aVersion) => InternalCapi.ArtInitialize(aVersion);
+        public static bool ArtInitializeDetailed(UInt16 aVersion, IntPtr aMalloc, IntPtr aRealloc, IntPtr aFree, byte aHeapFlags, UInt64 aLimit) => InternalCapi.ArtInitializeDetailed(aVersion, aMalloc, aRealloc, aFree, aHeapFlags, aLimit);
+        public static bool ArtShutdown() => InternalCapi.ArtShutdown();
+        public static bool ArtIsMemoryInitialized() => InternalCapi.ArtIsMemoryInitialized();
+        public static IntPtr ArtLoadPlugin(string aPathToDll) => InternalCapi.ArtLoadPlugin(aPathToDll);
+        public static void ArtUnloadPlugin(IntPtr aModule) => InternalCapi.ArtUnloadPlugin(aModule);
+        public static bool ArtInitMemoryLog(string aStacks, string aEvents) => InternalCapi.ArtInitMemoryLog(aStacks, aEvents);
+        public static bool ArtInitSystemLog() => InternalCapi.ArtInitSystemLog();
+        public static bool ArtInitConsoleLog() => InternalCapi.ArtInitConsoleLog();
+        public static bool ArtInitFileLog(string aLogFile) => InternalCapi.ArtInitFileLog(aLogFile);
+        public static bool ArtInitCallbackLog() => InternalCapi.ArtInitCallbackLog();
+        public static bool ArtReleaseLog() => InternalCapi.ArtReleaseLog();
+        public static bool ArtSetCallbackLogFunc(LogDelegate aDelegate) => InternalCapi.ArtSetCallbackLogFunc(Keep("log", aDelegate));
+        public static bool ArtSetCallbackLogFuncFor(MessageType aType, LogDelegate aDelegate) => InternalCapi.ArtSetCallbackLogFuncFor(aType, Keep("log:" + aType, aDelegate));
+        public static void ArtLog(MessageType aType, string aMessage) => InternalCapi.ArtLog(aType, aMessage);
+        public static void ArtCreateRepository(UInt16 aFlags, byte aRepositoryId) => InternalCapi.ArtCreateRepository(aFlags, aRepositoryId);
+        public static bool ArtSwitchRepository(byte aRepositoryId) => InternalCapi.ArtSwitchRepository(aRepositoryId);
+        public static bool ArtIsRepositoryValid() => InternalCapi.ArtIsRepositoryValid();
+        public static bool ArtIsRepositoryActive(byte aRepositoryId) => InternalCapi.ArtIsRepositoryActive(aRepositoryId);
+        public static byte ArtGetActiveRepositoryId() => InternalCapi.ArtGetActiveRepositoryId();
+        public static void ArtReleaseRepository() => InternalCapi.ArtReleaseRepository();
+        public static void ArtReleaseAllRepositories() => InternalCapi.ArtReleaseAllRepositories();
+        public static void ArtClearRepository() => InternalCapi.ArtClearRepository();
+        public static void ArtRegisterDefaultClasses() => InternalCapi.ArtRegisterDefaultClasses();
+        public static string ArtGetLastError() => Utf8Marshaler.FromNative(InternalCapi.ArtGetLastError());
+        public static bool ArtHasLastError() => InternalCapi.ArtHasLastError();
+        public static void ArtClearLastError() => InternalCapi.ArtClearLastError();
+        public static IntPtr NvgMalloc(UInt32 aSize, Heap aHeap) => InternalCapi.NvgMalloc(aSize, aHeap);
+        public static void NvgFree(IntPtr aPtr) => InternalCapi.NvgFree(aPtr);
+        public static UInt16 ArtBeginRegion() => InternalCapi.ArtBeginRegion();
+        public static void ArtBeginRegionWithId(UInt16 aRegionId) => InternalCapi.ArtBeginRegionWithId(aRegionId);
+        public static void ArtCreateRegion(UInt16 aRegionId) => InternalCapi.ArtCreateRegion(aRegionId);
+        public static void ArtEndRegion() => InternalCapi.ArtEndRegion();
+        public static void ArtDropRegionData(UInt16 aRegionId) => InternalCapi.ArtDropRegionData(aRegionId);
+        public static void ArtBeginClassType(UInt16 aDeriveFromClassId) => InternalCapi.ArtBeginClassType(aDeriveFromClassId);
+        public static void ArtAddClassMember(string aName, MemberType aMemberType, UInt32 aArraySize) => InternalCapi.ArtAddClassMember(aName, aMemberType, aArraySize);
+        public static void ArtAddClassMemberMetadata(IntPtr aMetadata, UInt16 aMetadataCount) => InternalCapi.ArtAddClassMemberMetadata(aMetadata, aMetadataCount);
+        public static void ArtEndClassType(string aName, UInt16 aClassId) => InternalCapi.ArtEndClassType(aName, aClassId);
+        public static bool ArtIsClassRegistered(UInt16 aClassId) => InternalCapi.ArtIsClassRegistered(aClassId);
+        public static UInt32 ArtGetClassSizeByte(UInt16 aClassId) => InternalCapi.ArtGetClassSizeByte(aClassId);
+        public static IntPtr ArtGetClassType(UInt16 aClassId) => InternalCapi.ArtGetClassType(aClassId);
+        public static IntPtr ArtGetClassMemberByIndex(UInt16 aClassId, UInt32 aByteOffset) => InternalCapi.ArtGetClassMemberByIndex(aClassId, aByteOffset);
+        public static UInt32 ArtGetClassMemberList(UInt16 aClassId, IntPtr aList, UInt32 aCount) => InternalCapi.ArtGetClassMemberList(aClassId, aList, aCount);
+        public static UInt16 ArtGetClassMemberMetadata(UInt16 aClassId, string aName, IntPtr aArrayToCopyTo, UInt32 aArrayCount) => InternalCapi.ArtGetClassMemberMetadata(aClassId, aName, aArrayToCopyTo, aArrayCount);
+        public static void ArtBeginTemplateType(UInt16 aDeriveFromTemplateId) => InternalCapi.ArtBeginTemplateType(aDeriveFromTemplateId);
+        public static void ArtAddTemplateFeature(string aName) => InternalCapi.ArtAddTemplateFeature(aName);
+        public static void ArtAddTemplateMember(string aName, MemberType aMemberType, UInt32 aArraySize) => InternalCapi.ArtAddTemplateMember(aName, aMemberType, aArraySize);
+        public static void ArtAddTemplateMemberMetadata(IntPtr aMetadata, UInt16 aMetadataCount) => InternalCapi.ArtAddTemplateMemberMetadata(aMetadata, aMetadataCount);
+        public static void ArtEndTemplateType(string aName, UInt16 aTemplateId) => InternalCapi.ArtEndTemplateType(aName, aTemplateId);
+        public static bool ArtIsTemplateRegistered(UInt16 aTemplateId) => InternalCapi.ArtIsTemplateRegistered(aTemplateId);
+        public static bool ArtTemplateHasFeature(UInt16 aTemplateId, string aName) => InternalCapi.ArtTemplateHasFeature(aTemplateId, aName);
+        public static UInt32 ArtGetTemplateSizeByte(UInt16 aTemplateId) => InternalCapi.ArtGetTemplateSizeByte(aTemplateId);
+        public static IntPtr ArtGetTemplateType(UInt16 aTemplateId) => InternalCapi.ArtGetTemplateType(aTemplateId);
+        public static IntPtr ArtGetTemplateMemberByIndex(UInt16 aTemplateId, UInt32 aByteOffset) => InternalCapi.ArtGetTemplateMemberByIndex(aTemplateId, aByteOffset);
+        public static UInt32 ArtGetTemplateMemberList(UInt16 aTemplateId, IntPtr aList, UInt32 aCount) => InternalCapi.ArtGetTemplateMemberList(aTemplateId, aList, aCount);
+        public static UInt16 ArtGetTemplateMemberMetadata(UInt16 aTemplateId, string aName, IntPtr aArrayToCopyTo, UInt32 aArrayCount) => InternalCapi.ArtGetTemplateMemberMetadata(aTemplateId, aName, aArrayToCopyTo, aArrayCount);
+        public static IntPtr ArtCreateEmptyPrototype(UInt32 aNewPrototypeId, UInt16 aClassId, UInt16 aTemplateId) => InternalCapi.ArtCreateEmptyPrototype(aNewPrototypeId, aClassId, aTemplateId);
+        public static void ArtStorePrototypeClassData(UInt32 aObjectId, IntPtr aData, UInt32 aDataSize) => InternalCapi.ArtStorePrototypeClassData(aObjectId, aData, aDataSize);
+        public static void ArtStorePrototypeTemplateData(UInt32 aObjectId, IntPtr aData, UInt32 aDataSize) => InternalCapi.ArtStorePrototypeTemplateData(aObjectId, aData, aDataSize);
+        public static bool ArtIsPrototypeRegistered(UInt32 aPrototypeId) => InternalCapi.ArtIsPrototypeRegistered(aPrototypeId);
+        public static IntPtr ArtGetPrototype(UInt32 aObjectId) => InternalCapi.ArtGetPrototype(aObjectId);
+        public static IntPtr ArtGetObjectByName(UInt16 aClassId, string aName, out UInt32 aId) => InternalCapi.ArtGetObjectByName(aClassId, aName, out aId);
+        public static IntPtr ArtGetPrototypeByName(UInt16 aClassId, string aName, out UInt32 aId) => InternalCapi.ArtGetPrototypeByName(aClassId, aName, out aId);
+        public static IntPtr ArtCreateEmptyInstance(UInt32 aNewInstanceId, UInt16 aClassId, UInt16 aTemplateId, UInt32 aPrototypeId) => InternalCapi.ArtCreateEmptyInstance(aNewInstanceId, aClassId, aTemplateId, aPrototypeId);
+        public static IntPtr ArtCreateNewInstance(UInt32 aNewInstanceId, UInt16 aClassId, UInt16 aTemplateId) => InternalCapi.ArtCreateNewInstance(aNewInstanceId, aClassId, aTemplateId);
+        public static IntPtr ArtCreateInstanceFromPrototype(UInt32 aNewInstanceId, UInt32 aPrototypeId) => InternalCapi.ArtCreateInstanceFromPrototype(aNewInstanceId, aPrototypeId);
+        public static IntPtr ArtCloneInstance(UInt32 aNewInstanceId, UInt32 aInstanceId) => InternalCapi.ArtCloneInstance(aNewInstanceId, aInstanceId);
+        public static void ArtStoreInstanceClassData(UInt32 aObjectId, IntPtr aData, UInt32 aDataSize) => InternalCapi.ArtStoreInstanceClassData(aObjectId, aData, aDataSize);
+        public static void ArtStoreInstanceTemplateData(UInt32 aObjectId, IntPtr aData, UInt32 aDataSize) => InternalCapi.ArtStoreInstanceTemplateData(aObjectId, aData, aDataSize);
+        public static bool ArtIsInstanceRegistered(UInt32 aInstanceId) => InternalCapi.ArtIsInstanceRegistered(aInstanceId);
+        public static IntPtr ArtGetInstance(UInt32 aObjectId) => InternalCapi.ArtGetInstance(aObjectId);
+        public static IntPtr ArtGetInstanceByName(UInt16 aClassId, string aName, out UInt32 aId) => InternalCapi.ArtGetInstanceByName(aClassId, aName, out aId);
+        public static void ArtReleaseInstance(UInt32 aInstanceId) => InternalCapi.ArtReleaseInstance(aInstanceId);
+        public static IntPtr ArtCreateListPrototype(UInt32 aListId, IntPtr aData, UInt32 aNumReferences) => InternalCapi.ArtCreateListPrototype(aListId, aData, aNumReferences);
+        public static bool ArtIsListPrototypeRegistered(UInt32 aListPrototypeId) => InternalCapi.ArtIsListPrototypeRegistered(aListPrototypeId);
+        public static IntPtr ArtGetListPrototype(UInt32 aObjectId) => InternalCapi.ArtGetListPrototype(aObjectId);
+        public static void ArtFreeResolvedConnection(IntPtr aResolved) => InternalCapi.ArtFreeResolvedConnection(aResolved);
+        public static IntPtr ArtResolveIndirections(ref Native.ListReference aConnection, out UInt32 aCount) => InternalCapi.ArtResolveIndirections(ref aConnection, out aCount);
+        public static IntPtr ArtCreateListInstance(UInt32 aListId, IntPtr aData, UInt32 aNumReferences) => InternalCapi.ArtCreateListInstance(aListId, aData, aNumReferences);
+        public static IntPtr ArtCreateListInstanceFromPrototype(UInt32 aNewListId, UInt32 aListPrototypeId) => InternalCapi.ArtCreateListInstanceFromPrototype(aNewListId, aListPrototypeId);
+        public static IntPtr ArtCreateEmptyListInstance(UInt32 aNewListId, UInt32 aReserve, UInt32 aPrototypeId) => InternalCapi.ArtCreateEmptyListInstance(aNewListId, aReserve, aPrototypeId);
+        public static IntPtr ArtCloneListInstance(UInt32 aNewListId, UInt32 aListId) => InternalCapi.ArtCloneListInstance(aNewListId, aListId);
+        public static void ArtReleaseListInstance(UInt32 aListPrototypeId) => InternalCapi.ArtReleaseListInstance(aListPrototypeId);
+        public static bool ArtIsListInstanceRegistered(UInt32 aListPrototypeId) => InternalCapi.ArtIsListInstanceRegistered(aListPrototypeId);
+        public static IntPtr ArtGetListInstance(UInt32 aObjectId) => InternalCapi.ArtGetListInstance(aObjectId);
+        public static void ArtListAddReference(IntPtr aList, ref Native.Reference aReference) => InternalCapi.ArtListAddReference(aList, ref aReference);
+        public static void ArtListSetReferences(IntPtr aList, IntPtr aReferences, UInt32 aCount) => InternalCapi.ArtListSetReferences(aList, aReferences, aCount);
+        public static void ArtListClear(IntPtr aList) => InternalCapi.ArtListClear(aList);
+        public static void ArtListInsert(IntPtr aList, ref Native.Reference aReference, UInt32 aIndex) => InternalCapi.ArtListInsert(aList, ref aReference, aIndex);
+        public static void ArtListRemove(IntPtr aList, UInt32 aIndex) => InternalCapi.ArtListRemove(aList, aIndex);
+        public static void ArtListRemoveKeepOrder(IntPtr aList, UInt32 aIndex) => InternalCapi.ArtListRemoveKeepOrder(aList, aIndex);
+        public static void ArtCreateText(UInt32 aTextId, string aText) => InternalCapi.ArtCreateText(aTextId, aText);
+        public static bool ArtIsTextRegistered(UInt32 aTextId) => InternalCapi.ArtIsTextRegistered(aTextId);
+        public static string ArtGetText(UInt32 aTextId) => Utf8Marshaler.FromNative(InternalCapi.ArtGetText(aTextId));
+        public static string ArtDebug_TryGetString(UInt32 aTextId) => Utf8Marshaler.FromNative(InternalCapi.ArtDebug_TryGetString(aTextId));
+        public static UInt32 ArtCalculateTextId(string aText) => InternalCapi.ArtCalculateTextId(aText);
+        public static void ArtCreateBlob(UInt32 aBlobId, byte[] aData, UInt32 aSizeByte) => InternalCapi.ArtCreateBlob(aBlobId, aData, aSizeByte);
+        public static bool ArtIsBlobRegistered(UInt32 aBlobId) => InternalCapi.ArtIsBlobRegistered(aBlobId);
+        public static IntPtr ArtGetBlob(UInt32 aBlobId) => InternalCapi.ArtGetBlob(aBlobId);
+        public static void ArtForEachObject(ObjectDelegate aFunction, UInt16 aRegionId) => InternalCapi.ArtForEachObject(aFunction, aRegionId);
+        public static void ArtForEachPrototype(ObjectDelegate aFunction, UInt16 aRegionId) => InternalCapi.ArtForEachPrototype(aFunction, aRegionId);
+        public static void ArtForEachInstance(ObjectDelegate aFunction, UInt16 aRegionId) => InternalCapi.ArtForEachInstance(aFunction, aRegionId);
+        public static void ArtForEachText(IntPtrDelegate aFunction, UInt16 aRegionId) => InternalCapi.ArtForEachText(aFunction, aRegionId);
+        public static void ArtForEachBlob(BlobDelegate aFunction, UInt16 aRegionId) => InternalCapi.ArtForEachBlob(aFunction, aRegionId);
+        public static void ArtForEachPrototypeNamespace(NamedIntPtrDelegate aFunction, UInt16 aRegionId) => InternalCapi.ArtForEachPrototypeNamespace(aFunction, aRegionId);
+        public static void ArtForEachInstanceNamespace(NamedIntPtrDelegate aFunction, UInt16 aRegionId) => InternalCapi.ArtForEachInstanceNamespace(aFunction, aRegionId);
+        public static void ArtForEachVariableInNamespace(IntPtr aNamespace, NamedWeakTypeDelegate aFunction) => InternalCapi.ArtForEachVariableInNamespace(aNamespace, aFunction);
+        public static void ArtForEachNamespaceInNamespace(IntPtr aNamespace, NamedIntPtrDelegate aFunction) => InternalCapi.ArtForEachNamespaceInNamespace(aNamespace, aFunction);
+        public static void ArtForEachNamespace(NamedIntPtrDelegate aFunction) => InternalCapi.ArtForEachNamespace(aFunction);
+        public static IntPtr ArtCreateQuery() => InternalCapi.ArtCreateQuery();
+        public static void ArtFreeQuery(IntPtr aQuery) => InternalCapi.ArtFreeQuery(aQuery);
+        public static void ArtQueryJoin(IntPtr aQuery, IntPtr aQueryToJoin) => InternalCapi.ArtQueryJoin(aQuery, aQueryToJoin);
+        public static void ArtQueryDiff(IntPtr aQuery, IntPtr aQueryToDiff) => InternalCapi.ArtQueryDiff(aQuery, aQueryToDiff);
+        public static void ArtQueryIntersect(IntPtr aQuery, IntPtr aQueryToIntersect) => InternalCapi.ArtQueryIntersect(aQuery, aQueryToIntersect);
+        public static void ArtQueryLimit(IntPtr aQuery, UInt32 aNumElements) => InternalCapi.ArtQueryLimit(aQuery, aNumElements);
+        public static void ArtQueryClear(IntPtr aQuery) => InternalCapi.ArtQueryClear(aQuery);
+        public static void ArtQueryInvalidate(IntPtr aQuery) => InternalCapi.ArtQueryInvalidate(aQuery);
+        public static void ArtQueryOptimize(IntPtr aQuery) => InternalCapi.ArtQueryOptimize(aQuery);
+        public static void ArtQueryExecute(IntPtr aQuery) => InternalCapi.ArtQueryExecute(aQuery);
+        public static IntPtr ArtQueryGetResults(IntPtr aQuery, out UInt32 aCount) => InternalCapi.ArtQueryGetResults(aQuery, out aCount);
+        public static void ArtFreeQueryResults(IntPtr aResult) => InternalCapi.ArtFreeQueryResults(aResult);
+        public static void ArtQueryAddFilter(IntPtr aQuery, Access.FilterType aType, Compare aCompare, IntPtr aArgs, UInt32 aArgCount) => InternalCapi.ArtQueryAddFilter(aQuery, aType, aCompare, aArgs, aArgCount);
+        public static Native.ExportConfig ArtGetDefaultExportConfig(ExchangeFormat aExportType, UInt32 aCustomId) => InternalCapi.ArtGetDefaultExportConfig(aExportType, aCustomId);
+        public static int ArtExport(string aFileName, ref Native.ExportConfig aConfig) => InternalCapi.ArtExport(aFileName, ref aConfig);
+        public static IntPtr ArtExportToMemory(ref IntPtr aSize, ref Native.ExportConfig aConfig) => InternalCapi.ArtExportToMemory(ref aSize, ref aConfig);
+        public static float ArtGetExportProgress() => InternalCapi.ArtGetExportProgress();
+        public static bool ArtGetExportDone() => InternalCapi.ArtGetExportDone();
+        public static bool ArtIsExporterRegistered(string aName) => InternalCapi.ArtIsExporterRegistered(aName);
+        public static Native.ImportConfig ArtGetDefaultImportConfig(ExchangeFormat aImportType, UInt32 aCustomId) => InternalCapi.ArtGetDefaultImportConfig(aImportType, aCustomId);
+        public static int ArtImport(string aFileName, ref Native.ImportConfig aConfig) => InternalCapi.ArtImport(aFileName, ref aConfig);
+        public static int ArtImportResource(string aFileName, ref Native.ImportConfig aConfig) => InternalCapi.ArtImportResource(aFileName, ref aConfig);
+        public static int ArtImportStream(IntPtr aData, UInt32 aStreamSize, ref Native.ImportConfig aConfig) => InternalCapi.ArtImportStream(aData, aStreamSize, ref aConfig);
+        public static void ArtRegisterClassConverter(ConverterDelegate aDelegate) => InternalCapi.ArtRegisterClassConverter(Keep("class converter", aDelegate));
+        public static void ArtRegisterTemplateConverter(ConverterDelegate aDelegate) => InternalCapi.ArtRegisterTemplateConverter(Keep("template converter", aDelegate));
+        public static float ArtGetImportProgress() => InternalCapi.ArtGetImportProgress();
+        public static bool ArtGetImportDone() => InternalCapi.ArtGetImportDone();
+        public static bool ArtExpressoValidate(string aExpression, IntPtr aMessageBuffer, int aMessageBufferSize, IntPtr aContextBuffer, int aContextBufferSize, out UInt32 aErrorNumber, out UInt32 aLineNumber, out UInt32 aCharIdx, byte aFlags) => InternalCapi.ArtExpressoValidate(aExpression, aMessageBuffer, aMessageBufferSize, aContextBuffer, aContextBufferSize, out aErrorNumber, out aLineNumber, out aCharIdx, aFlags);
+        public static bool ArtExpressoValidateConst(string aExpression, IntPtr aMessageBuffer, int aMessageBufferSize, IntPtr aContextBuffer, int aContextBufferSize, out UInt32 aErrorNumber, out UInt32 aLineNumber, out UInt32 aCharIdx, byte aFlags) => InternalCapi.ArtExpressoValidateConst(aExpression, aMessageBuffer, aMessageBufferSize, aContextBuffer, aContextBufferSize, out aErrorNumber, out aLineNumber, out aCharIdx, aFlags);
+        public static IntPtr ArtExpressoFindCulprits(string aExpression, out UInt32 aItemCount) => InternalCapi.ArtExpressoFindCulprits(aExpression, out aItemCount);
+        public static void ArtExpressoFreeCulprits(IntPtr aArray) => InternalCapi.ArtExpressoFreeCulprits(aArray);
+        public static IntPtr ArtExpressoParse(string aExpression) => InternalCapi.ArtExpressoParse(aExpression);
+        public static IntPtr ArtExpressoFreeNode(IntPtr aNode) => InternalCapi.ArtExpressoFreeNode(aNode);
+        public static Native.WeakType ArtExpressoExecute(string aExpression) => InternalCapi.ArtExpressoExecute(aExpression);
+        public static Native.WeakType ArtExpressoExecuteConst(string aExpression) => InternalCapi.ArtExpressoExecuteConst(aExpression);
+        public static Native.WeakType ArtExpressoExecuteParsed(IntPtr aNode) => InternalCapi.ArtExpressoExecuteParsed(aNode);
+        public static Native.WeakType ArtExpressoExecuteParsedConst(IntPtr aNode) => InternalCapi.ArtExpressoExecuteParsedConst(aNode);
+        public static bool ArtExpressoVarExists(string aVarName) => InternalCapi.ArtExpressoVarExists(aVarName);
+        public static Native.WeakType ArtExpressoGetVar(string aVarName) => InternalCapi.ArtExpressoGetVar(aVarName);
+        public static Native.WeakType ArtExpressoSetVar(string aVarName, ref Native.WeakType aValue) => InternalCapi.ArtExpressoSetVar(aVarName, ref aValue);
+        public static Native.WeakType ArtExpressoSetHashedVar(string aNamespaceName, UInt32 aVarNameHash, ref Native.WeakType aValue) => InternalCapi.ArtExpressoSetHashedVar(aNamespaceName, aVarNameHash, ref aValue);
+        public static IntPtr ArtExpressoGetNamespace(string aNamespaceName) => InternalCapi.ArtExpressoGetNamespace(aNamespaceName);
+        public static IntPtr ArtExpressoGetGlobalNamespace() => InternalCapi.ArtExpressoGetGlobalNamespace();
+        public static bool ArtExpressoReleaseVar(string aVarName) => InternalCapi.ArtExpressoReleaseVar(aVarName);
+        public static bool ArtExpressoBindStringFunctions() => InternalCapi.ArtExpressoBindStringFunctions();
+        public static bool ArtExpressoBindMathFunctions() => InternalCapi.ArtExpressoBindMathFunctions();
+        public static bool ArtExpressoBindStandardFunctions() => InternalCapi.ArtExpressoBindStandardFunctions();
+        public static bool ArtExpressoBind(ExpressoNativeDelegate aDelegate, string aName) => InternalCapi.ArtExpressoBind(Keep("function:" + aName, aDelegate), aName);
+        public static bool ArtExpressoUnbind(string aName) => Drop(InternalCapi.ArtExpressoUnbind(aName), "function:" + aName);
+        public static bool ArtExpressoBindUnknownFunctionHandler(ExpressoNativeDelegate aDelegate) => InternalCapi.ArtExpressoBindUnknownFunctionHandler(Keep("unknown function", aDelegate));
+        public static bool ArtExpressoUnbindUnknownFunctionHandler() => Drop(InternalCapi.ArtExpressoUnbindUnknownFunctionHandler(), "unknown function");
+        public static bool ArtExpressoCreateNamespace(string aNamespace) => InternalCapi.ArtExpressoCreateNamespace(aNamespace);
+        public static bool ArtExpressoCloneNamespace(string aSourceNamespace, string aNewNamespace) => InternalCapi.ArtExpressoCloneNamespace(aSourceNamespace, aNewNamespace);
+        public static bool ArtExpressoCreatePrototypeNamespace(UInt32 aPrototypeId) => InternalCapi.ArtExpressoCreatePrototypeNamespace(aPrototypeId);
+        public static bool ArtExpressoCreateInstanceNamespace(UInt32 aInstanceId) => InternalCapi.ArtExpressoCreateInstanceNamespace(aInstanceId);
+        public static bool ArtExpressoReleaseNamespace(string aNamespace) => InternalCapi.ArtExpressoReleaseNamespace(aNamespace);
+        public static bool ArtExpressoReleasePrototypeNamespace(UInt32 aPrototypeId) => InternalCapi.ArtExpressoReleasePrototypeNamespace(aPrototypeId);
+        public static bool ArtExpressoReleaseInstanceNamespace(UInt32 aInstanceId) => InternalCapi.ArtExpressoReleaseInstanceNamespace(aInstanceId);
+        public static bool ArtExpressoClearGlobalNamespace() => InternalCapi.ArtExpressoClearGlobalNamespace();
+        public static void ArtExpressoSetStrictTyping(bool aState) => InternalCapi.ArtExpressoSetStrictTyping(aState);
+        public static void ArtExpressoSetAutoCreate(bool aState) => InternalCapi.ArtExpressoSetAutoCreate(aState);
+        public static void ArtExpressoPushScriptState() => InternalCapi.ArtExpressoPushScriptState();
+        public static void ArtExpressoPopScriptState() => InternalCapi.ArtExpressoPopScriptState();
+        public static IntPtr ArtCreateFlowTraverse(ref Native.Reference aStartingPoint, UInt16 aHistorySize) => InternalCapi.ArtCreateFlowTraverse(ref aStartingPoint, aHistorySize);
+        public static IntPtr ArtCreateMemberTraverse(ref Native.Reference aStartingPoint, UInt16 aHistorySize) => InternalCapi.ArtCreateMemberTraverse(ref aStartingPoint, aHistorySize);
+        public static void ArtFreeTraverse(IntPtr aHandle) => InternalCapi.ArtFreeTraverse(Drop(aHandle, aHandle + ":part", aHandle + ":visit", aHandle + ":condition", aHandle + ":outcome"));
+        public static UInt16 ArtTraverseGetHistoryCount(IntPtr aHandle) => InternalCapi.ArtTraverseGetHistoryCount(aHandle);
+        public static void ArtTraverseSetHistorySize(IntPtr aHandle, UInt16 aHistorySize) => InternalCapi.ArtTraverseSetHistorySize(aHandle, aHistorySize);
+        public static void ArtTraverseClearHistory(IntPtr aHandle) => InternalCapi.ArtTraverseClearHistory(aHandle);
+        public static UInt32 ArtTraverseGetHistory(IntPtr aHandle, IntPtr aBuffer, UInt32 aBufferSize) => InternalCapi.ArtTraverseGetHistory(aHandle, aBuffer, aBufferSize);
+        public static byte ArtTraverseGetLastUpdateFlags(IntPtr aHandle) => InternalCapi.ArtTraverseGetLastUpdateFlags(aHandle);
+        public static byte ArtTraverseGetLastNextFlags(IntPtr aHandle) => InternalCapi.ArtTraverseGetLastNextFlags(aHandle);
+        public static void ArtTraverseGetCurrentAsOut(IntPtr aHandle, ref Native.Reference aCurrentReference) => InternalCapi.ArtTraverseGetCurrentAsOut(aHandle, ref aCurrentReference);
+        public static void ArtTraverseUpdate(IntPtr aHandle) => InternalCapi.ArtTraverseUpdate(aHandle);
+        public static void ArtTraverseUpdateWithFlags(IntPtr aHandle, byte aUpdateFlags) => InternalCapi.ArtTraverseUpdateWithFlags(aHandle, aUpdateFlags);
+        public static UInt32 ArtTraverseGetTargetCount(IntPtr aHandle) => InternalCapi.ArtTraverseGetTargetCount(aHandle);
+        public static UInt32 ArtTraverseGetTargets(IntPtr aHandle, IntPtr aBuffer, UInt32 aBufferSize) => InternalCapi.ArtTraverseGetTargets(aHandle, aBuffer, aBufferSize);
+        public static UInt32 ArtTraverseGetUniqueTargets(IntPtr aHandle, IntPtr aBuffer, UInt32 aBufferSize) => InternalCapi.ArtTraverseGetUniqueTargets(aHandle, aBuffer, aBufferSize);
+        public static bool ArtTraverseNextIdxWithFlags(IntPtr aHandle, UInt32 aNextIdx, byte aNextFlags) => InternalCapi.ArtTraverseNextIdxWithFlags(aHandle, aNextIdx, aNextFlags);
+        public static bool ArtTraverseNextIdx(IntPtr aHandle, UInt32 aNextIdx) => InternalCapi.ArtTraverseNextIdx(aHandle, aNextIdx);
+        public static bool ArtTraverseNextWithFlags(IntPtr aHandle, ref Native.Reference aNext, byte aNextFlags) => InternalCapi.ArtTraverseNextWithFlags(aHandle, ref aNext, aNextFlags);
+        public static bool ArtTraverseNext(IntPtr aHandle, ref Native.Reference aNext) => InternalCapi.ArtTraverseNext(aHandle, ref aNext);
+        public static void ArtTraverseGoTo(IntPtr aHandle, ref Native.Reference aTarget) => InternalCapi.ArtTraverseGoTo(aHandle, ref aTarget);
+        public static void ArtTraverseRecede(IntPtr aHandle, UInt16 aSteps) => InternalCapi.ArtTraverseRecede(aHandle, aSteps);
+        public static Native.ResolverConfig ArtTraverseGetDefaultResolverConfig() => InternalCapi.ArtTraverseGetDefaultResolverConfig();
+        public static void ArtFlowTraverseBindOnConnectionPart(IntPtr aHandle, ObjectDelegate aDelegate) => InternalCapi.ArtFlowTraverseBindOnConnectionPart(aHandle, Keep(aHandle + ":part", aDelegate));
+        public static void ArtFlowTraverseBindOnVisit(IntPtr aHandle, ObjectDelegate aDelegate) => InternalCapi.ArtFlowTraverseBindOnVisit(aHandle, Keep(aHandle + ":visit", aDelegate));
+        public static void ArtFlowTraverseBindConditionEvaluator(IntPtr aHandle, ScriptDelegate aDelegate) => InternalCapi.ArtFlowTraverseBindConditionEvaluator(aHandle, Keep(aHandle + ":condition", aDelegate));
+        public static void ArtFlowTraverseBindOutcomeEvaluator(IntPtr aHandle, ScriptDelegate aDelegate) => InternalCapi.ArtFlowTraverseBindOutcomeEvaluator(aHandle, Keep(aHandle + ":outcome", aDelegate));
+        public static void ArtFlowTraverseSetResolveConfig(IntPtr aHandle, ref Native.ResolverConfig aConfig) => InternalCapi.ArtFlowTraverseSetResolveConfig(aHandle, ref aConfig);
+        public static IntPtr ArtFlowTraverseGetConnections(IntPtr aHandle, out UInt32 aOutCount) => InternalCapi.ArtFlowTraverseGetConnections(aHandle, out aOutCount);
+        public static void ArtMemberTraverseUseActiveRepository(IntPtr aHandle) => InternalCapi.ArtMemberTraverseUseActiveRepository(aHandle);
+        public static void ArtMemberTraverseBindConditionEvaluator(IntPtr aHandle, ScriptDelegate aDelegate) => InternalCapi.ArtMemberTraverseBindConditionEvaluator(aHandle, Keep(aHandle + ":condition", aDelegate));
+        public static void ArtMemberTraverseBindOutcomeEvaluator(IntPtr aHandle, ScriptDelegate aDelegate) => InternalCapi.ArtMemberTraverseBindOutcomeEvaluator(aHandle, Keep(aHandle + ":outcome", aDelegate));
+        public static void ArtMemberTraverseAddConditionClassMember(IntPtr aHandle, UInt16 aClassId, string aName) => InternalCapi.ArtMemberTraverseAddConditionClassMember(aHandle, aClassId, aName);
+        public static void ArtMemberTraverseAddConditionTemplateMember(IntPtr aHandle, UInt16 aTemplateId, string aName) => InternalCapi.ArtMemberTraverseAddConditionTemplateMember(aHandle, aTemplateId, aName);
+        public static void ArtMemberTraverseRemoveConditionClassMember(IntPtr aHandle, UInt16 aClassId, string aName) => InternalCapi.ArtMemberTraverseRemoveConditionClassMember(aHandle, aClassId, aName);
+        public static void ArtMemberTraverseRemoveConditionTemplateMember(IntPtr aHandle, UInt16 aTemplateId, string aName) => InternalCapi.ArtMemberTraverseRemoveConditionTemplateMember(aHandle, aTemplateId, aName);
+        public static void ArtMemberTraverseClearConditions(IntPtr aHandle) => InternalCapi.ArtMemberTraverseClearConditions(aHandle);
+        public static void ArtMemberTraverseAddOutcomeClassMember(IntPtr aHandle, UInt16 aClassId, string aName) => InternalCapi.ArtMemberTraverseAddOutcomeClassMember(aHandle, aClassId, aName);
+        public static void ArtMemberTraverseAddOutcomeTemplateMember(IntPtr aHandle, UInt16 aTemplateId, string aName) => InternalCapi.ArtMemberTraverseAddOutcomeTemplateMember(aHandle, aTemplateId, aName);
+        public static void ArtMemberTraverseRemoveOutcomeClassMember(IntPtr aHandle, UInt16 aClassId, string aName) => InternalCapi.ArtMemberTraverseRemoveOutcomeClassMember(aHandle, aClassId, aName);
+        public static void ArtMemberTraverseRemoveOutcomeTemplateMember(IntPtr aHandle, UInt16 aTemplateId, string aName) => InternalCapi.ArtMemberTraverseRemoveOutcomeTemplateMember(aHandle, aTemplateId, aName);
+        public static void ArtMemberTraverseClearOutcomes(IntPtr aHandle) => InternalCapi.ArtMemberTraverseClearOutcomes(aHandle);
+        public static void ArtMemberTraverseSetResolveConfig(IntPtr aHandle, ref Native.ResolverConfig aConfig) => InternalCapi.ArtMemberTraverseSetResolveConfig(aHandle, ref aConfig);
+        public static void ArtMemberTraverseIncludeClassMember(IntPtr aHandle, UInt16 aClassId, string aName) => InternalCapi.ArtMemberTraverseIncludeClassMember(aHandle, aClassId, aName);
+        public static void ArtMemberTraverseIncludeTemplateMember(IntPtr aHandle, UInt16 aTemplateId, string aName) => InternalCapi.ArtMemberTraverseIncludeTemplateMember(aHandle, aTemplateId, aName);
+        public static void ArtMemberTraverseRemoveIncludedClassMember(IntPtr aHandle, UInt16 aClassId, string aName) => InternalCapi.ArtMemberTraverseRemoveIncludedClassMember(aHandle, aClassId, aName);
+        public static void ArtMemberTraverseRemoveIncludedTemplateMember(IntPtr aHandle, UInt16 aTemplateId, string aName) => InternalCapi.ArtMemberTraverseRemoveIncludedTemplateMember(aHandle, aTemplateId, aName);
+        public static void ArtMemberTraverseIncludeAllMembers(IntPtr aHandle) => InternalCapi.ArtMemberTraverseIncludeAllMembers(aHandle);
+        public static void ArtMemberTraverseExcludeClassMember(IntPtr aHandle, UInt16 aClassId, string aName) => InternalCapi.ArtMemberTraverseExcludeClassMember(aHandle, aClassId, aName);
+        public static void ArtMemberTraverseExcludeTemplateMember(IntPtr aHandle, UInt16 aTemplateId, string aName) => InternalCapi.ArtMemberTraverseExcludeTemplateMember(aHandle, aTemplateId, aName);
+        public static void ArtMemberTraverseRemoveExcludedClassMember(IntPtr aHandle, UInt16 aClassId, string aName) => InternalCapi.ArtMemberTraverseRemoveExcludedClassMember(aHandle, aClassId, aName);
+        public static void ArtMemberTraverseRemoveExcludedTemplateMember(IntPtr aHandle, UInt16 aTemplateId, string aName) => InternalCapi.ArtMemberTraverseRemoveExcludedTemplateMember(aHandle, aTemplateId, aName);
+        public static void ArtMemberTraverseClearExcludes(IntPtr aHandle) => InternalCapi.ArtMemberTraverseClearExcludes(aHandle);
+        public static bool ArtIsParentOf(ref Native.Reference aParent, ref Native.Reference aChild) => InternalCapi.ArtIsParentOf(ref aParent, ref aChild);
+        public static bool ArtIsChildOf(ref Native.Reference aChild, ref Native.Reference aParent) => InternalCapi.ArtIsChildOf(ref aChild, ref aParent);
+        public static bool ArtIsSiblingOf(ref Native.Reference aSibling1, ref Native.Reference aSibling2) => InternalCapi.ArtIsSiblingOf(ref aSibling1, ref aSibling2);
+    }
+}

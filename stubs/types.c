@@ -1,0 +1,177 @@
+/*
+ * Stand-in for the native engine (see stub.h): class and template types, built by Begin, Add and
+ * End calls. Kind 0 is a class, kind 1 a template; both share one layout and one code path.
+ */
+#include "stub.h"
+
+static Type* gBuilding[2];
+static const char* gKindNames[2] = { "class", "template" };
+
+Type* FindType(Repo* aRepo, int aKind, uint16_t aId) { return aRepo ? TableGet(&aRepo->mTypes[aKind], aId) : NULL; }
+
+static Type* TypeOrFail(int aKind, uint16_t aId)
+{
+    Repo* lRepo = RepoOrFail();
+    Type* lType = FindType(lRepo, aKind, aId);
+    if (lRepo && !lType) FAIL(NULL, "no %s type %u", gKindNames[aKind], aId);
+    return lType;
+}
+
+void FreeType(Type* aType)
+{
+    if (!aType) return;
+    for (uint32_t i = 0; i < aType->mMemberCount; i++) { free(aType->mMembers[i].mInfo.mName); free(aType->mMembers[i].mMeta); }
+    for (uint32_t i = 0; i < aType->mFeatureCount; i++) free(aType->mFeatures[i]);
+    free(aType->mMembers);
+    free(aType->mFeatures);
+    free(aType->mName);
+    free(aType);
+}
+
+static uint32_t ElementSize(uint32_t aMemberType) { return aMemberType == MBool ? 1 : 4; }
+
+Member* FindMember(Type* aType, const char* aName)
+{
+    for (uint32_t i = 0; aType && i < aType->mMemberCount; i++)
+        if (!strcmp(aType->mMembers[i].mInfo.mName, aName)) return &aType->mMembers[i];
+    return NULL;
+}
+
+static void AddFeature(Type* aType, const char* aName)
+{
+    aType->mFeatures = realloc(aType->mFeatures, (aType->mFeatureCount + 1) * sizeof(char*));
+    aType->mFeatures[aType->mFeatureCount++] = CopyText(aName);
+}
+
+static Member* AddMember(Type* aType, const char* aName, uint32_t aMemberType, uint32_t aArraySize)
+{
+    uint32_t lSize = ElementSize(aMemberType), lOffset = (aType->mSizeByte + lSize - 1) / lSize * lSize;
+    aType->mMembers = realloc(aType->mMembers, (aType->mMemberCount + 1) * sizeof(Member));
+    Member* lMember = &aType->mMembers[aType->mMemberCount++];
+    *lMember = (Member){ { CopyText(aName), aMemberType, aArraySize ? aArraySize : 1, lOffset }, NULL, 0 };
+    aType->mSizeByte = lOffset + lSize * lMember->mInfo.mArraySize;
+    return lMember;
+}
+
+static void AddMetadata(Member* aMember, const Meta* aMetadata, uint16_t aCount)
+{
+    aMember->mMeta = realloc(aMember->mMeta, (aMember->mMetaCount + aCount) * sizeof(Meta));
+    memcpy(aMember->mMeta + aMember->mMetaCount, aMetadata, aCount * sizeof(Meta));
+    aMember->mMetaCount += aCount;
+}
+
+/* The base's members, metadata and features come first. */
+static void BeginType(int aKind, uint16_t aBaseId)
+{
+    Type* lBase = aBaseId ? TypeOrFail(aKind, aBaseId) : NULL;
+    if (aBaseId && !lBase) return;
+    FreeType(gBuilding[aKind]);
+    Type* lType = gBuilding[aKind] = Alloc(sizeof(Type));
+    lType->mBaseId = aBaseId;
+    for (uint32_t i = 0; lBase && i < lBase->mMemberCount; i++)
+    {
+        Member* lFrom = &lBase->mMembers[i];
+        AddMetadata(AddMember(lType, lFrom->mInfo.mName, lFrom->mInfo.mType, lFrom->mInfo.mArraySize), lFrom->mMeta, lFrom->mMetaCount);
+    }
+    for (uint32_t i = 0; lBase && i < lBase->mFeatureCount; i++) AddFeature(lType, lBase->mFeatures[i]);
+}
+
+static Type* Building(int aKind)
+{
+    if (!gBuilding[aKind]) FAIL(NULL, "no %s type begun", gKindNames[aKind]);
+    return gBuilding[aKind];
+}
+
+static void AddTypeMember(int aKind, const char* aName, uint32_t aMemberType, uint32_t aArraySize)
+{
+    Type* lType = Building(aKind);
+    if (lType) AddMember(lType, aName, aMemberType, aArraySize);
+}
+
+static void AddTypeMetadata(int aKind, const Meta* aMetadata, uint16_t aCount)
+{
+    Type* lType = Building(aKind);
+    if (lType && !lType->mMemberCount) FAIL(, "metadata needs a member first");
+    if (lType) AddMetadata(&lType->mMembers[lType->mMemberCount - 1], aMetadata, aCount);
+}
+
+static void EndType(int aKind, const char* aName, uint16_t aId)
+{
+    Repo* lRepo = RepoOrFail();
+    Type* lType = Building(aKind);
+    if (!lRepo || !lType) return;
+    gBuilding[aKind] = NULL;
+    lType->mId = aId;
+    lType->mName = CopyText(aName);
+    if (!aId || !TablePut(&lRepo->mTypes[aKind], aId, lType)) { FreeType(lType); FAIL(, "%s type id %u is zero or used", gKindNames[aKind], aId); }
+}
+
+static uint32_t TypeSize(int aKind, uint16_t aId) { Type* lType = TypeOrFail(aKind, aId); return lType ? lType->mSizeByte : 0; }
+
+static MemberInfo* MemberAt(int aKind, uint16_t aId, uint32_t aByteOffset)
+{
+    Type* lType = TypeOrFail(aKind, aId);
+    for (uint32_t i = 0; lType && i < lType->mMemberCount; i++)
+    {
+        MemberInfo* m = &lType->mMembers[i].mInfo;
+        if (aByteOffset >= m->mOffset && aByteOffset < m->mOffset + ElementSize(m->mType) * m->mArraySize) return m;
+    }
+    if (lType) FAIL(NULL, "no member at byte %u", aByteOffset);
+    return NULL;
+}
+
+static uint32_t MemberList(int aKind, uint16_t aId, MemberInfo* aList, uint32_t aCount)
+{
+    Type* lType = TypeOrFail(aKind, aId);
+    for (uint32_t i = 0; lType && i < lType->mMemberCount && i < aCount; i++) aList[i] = lType->mMembers[i].mInfo;
+    return lType ? lType->mMemberCount : 0;
+}
+
+static uint16_t MemberMetadata(int aKind, uint16_t aId, const char* aName, Meta* aArray, uint32_t aArrayCount)
+{
+    Type* lType = TypeOrFail(aKind, aId);
+    Member* lMember = FindMember(lType, aName);
+    if (lType && !lMember) FAIL(0, "no member %s", aName);
+    uint16_t lCount = !lMember ? 0 : lMember->mMetaCount < aArrayCount ? lMember->mMetaCount : aArrayCount;
+    if (lCount) memcpy(aArray, lMember->mMeta, lCount * sizeof(Meta));
+    return lCount;
+}
+
+void ArtBeginClassType(uint16_t aDeriveFromClassId) { BeginType(0, aDeriveFromClassId); }
+void ArtAddClassMember(const char* aName, uint32_t aMemberType, uint32_t aArraySize) { AddTypeMember(0, aName, aMemberType, aArraySize); }
+void ArtAddClassMemberMetadata(const Meta* aMetadata, uint16_t aMetadataCount) { AddTypeMetadata(0, aMetadata, aMetadataCount); }
+void ArtEndClassType(const char* aName, uint16_t aClassId) { EndType(0, aName, aClassId); }
+bool ArtIsClassRegistered(uint16_t aClassId) { return FindType(ActiveRepo(), 0, aClassId) != NULL; }
+uint32_t ArtGetClassSizeByte(uint16_t aClassId) { return TypeSize(0, aClassId); }
+Type* ArtGetClassType(uint16_t aClassId) { return TypeOrFail(0, aClassId); }
+MemberInfo* ArtGetClassMemberByIndex(uint16_t aClassId, uint32_t aByteOffset) { return MemberAt(0, aClassId, aByteOffset); }
+uint32_t ArtGetClassMemberList(uint16_t aClassId, MemberInfo* aList, uint32_t aCount) { return MemberList(0, aClassId, aList, aCount); }
+uint16_t ArtGetClassMemberMetadata(uint16_t aClassId, const char* aName, Meta* aArrayToCopyTo, uint32_t aArrayCount) { return MemberMetadata(0, aClassId, aName, aArrayToCopyTo, aArrayCount); }
+
+void ArtBeginTemplateType(uint16_t aDeriveFromTemplateId) { BeginType(1, aDeriveFromTemplateId); }
+void ArtAddTemplateMember(const char* aName, uint32_t aMemberType, uint32_t aArraySize) { AddTypeMember(1, aName, aMemberType, aArraySize); }
+void ArtAddTemplateMemberMetadata(const Meta* aMetadata, uint16_t aMetadataCount) { AddTypeMetadata(1, aMetadata, aMetadataCount); }
+void ArtEndTemplateType(const char* aName, uint16_t aTemplateId) { EndType(1, aName, aTemplateId); }
+bool ArtIsTemplateRegistered(uint16_t aTemplateId) { return FindType(ActiveRepo(), 1, aTemplateId) != NULL; }
+uint32_t ArtGetTemplateSizeByte(uint16_t aTemplateId) { return TypeSize(1, aTemplateId); }
+Type* ArtGetTemplateType(uint16_t aTemplateId) { return TypeOrFail(1, aTemplateId); }
+MemberInfo* ArtGetTemplateMemberByIndex(uint16_t aTemplateId, uint32_t aByteOffset) { return MemberAt(1, aTemplateId, aByteOffset); }
+uint32_t ArtGetTemplateMemberList(uint16_t aTemplateId, MemberInfo* aList, uint32_t aCount) { return MemberList(1, aTemplateId, aList, aCount); }
+uint16_t ArtGetTemplateMemberMetadata(uint16_t aTemplateId, const char* aName, Meta* aArrayToCopyTo, uint32_t aArrayCount) { return MemberMetadata(1, aTemplateId, aName, aArrayToCopyTo, aArrayCount); }
+
+void ArtAddTemplateFeature(const char* aName) { Type* lType = Building(1); if (lType) AddFeature(lType, aName); }
+
+bool ArtTemplateHasFeature(uint16_t aTemplateId, const char* aName)
+{
+    Type* lType = TypeOrFail(1, aTemplateId);
+    for (uint32_t i = 0; lType && i < lType->mFeatureCount; i++) if (!strcmp(lType->mFeatures[i], aName)) return true;
+    return false;
+}
+
+/* Class 1 "Object" with one Text member "Name". */
+void ArtRegisterDefaultClasses(void)
+{
+    ArtBeginClassType(0);
+    ArtAddClassMember("Name", MText, 1);
+    ArtEndClassType("Object", 1);
+}
