@@ -17,7 +17,7 @@ void FreeObject(Object* aObject)
 }
 
 uint32_t ClassSize(Repo* aRepo, Object* aObject) { Type* t = FindType(aRepo, 0, aObject->mClassId); return t ? t->mSizeByte : 0; }
-static uint32_t TemplateSize(Repo* aRepo, Object* aObject) { Type* t = FindType(aRepo, 1, aObject->mTemplateId); return t ? t->mSizeByte : 0; }
+uint32_t TemplateSize(Repo* aRepo, Object* aObject) { Type* t = FindType(aRepo, 1, aObject->mTemplateId); return t ? t->mSizeByte : 0; }
 
 /* A list's pointer is the object; a prototype's or instance's is its data. */
 static void* Pointer(Object* aObject) { return aObject->mKind >= KListPrototype ? (void*)aObject : aObject->mData; }

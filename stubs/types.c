@@ -37,13 +37,13 @@ Member* FindMember(Type* aType, const char* aName)
     return NULL;
 }
 
-static void AddFeature(Type* aType, const char* aName)
+void AddFeature(Type* aType, const char* aName)
 {
     aType->mFeatures = realloc(aType->mFeatures, (aType->mFeatureCount + 1) * sizeof(char*));
     aType->mFeatures[aType->mFeatureCount++] = CopyText(aName);
 }
 
-static Member* AddMember(Type* aType, const char* aName, uint32_t aMemberType, uint32_t aArraySize)
+Member* AddMember(Type* aType, const char* aName, uint32_t aMemberType, uint32_t aArraySize)
 {
     uint32_t lSize = ElementSize(aMemberType), lOffset = (aType->mSizeByte + lSize - 1) / lSize * lSize;
     aType->mMembers = realloc(aType->mMembers, (aType->mMemberCount + 1) * sizeof(Member));
@@ -53,7 +53,7 @@ static Member* AddMember(Type* aType, const char* aName, uint32_t aMemberType, u
     return lMember;
 }
 
-static void AddMetadata(Member* aMember, const Meta* aMetadata, uint16_t aCount)
+void AddMetadata(Member* aMember, const Meta* aMetadata, uint16_t aCount)
 {
     aMember->mMeta = realloc(aMember->mMeta, (aMember->mMetaCount + aCount) * sizeof(Meta));
     memcpy(aMember->mMeta + aMember->mMetaCount, aMetadata, aCount * sizeof(Meta));
