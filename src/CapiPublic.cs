@@ -1,8 +1,6 @@
 /*
- * The public face of Capi: one wrapper per entry point in InternalCapi, with the same name and
- * parameters. The three text getters decode the native UTF-8 into a string. A wrapper whose
- * delegate native code keeps for later calls holds it in mKept, so the garbage collector cannot
- * reclaim it while native code may still call it; unbinding, freeing or replacing it lets it go.
+ * The public face of Capi: one wrapper per entry point, same name and parameters. A delegate that
+ * native code keeps stays in mKept until it is unbound, freed or replaced.
  */
 using System;
 using System.Collections.Generic;
@@ -14,20 +12,9 @@ public static partial class Capi
 {
     private static readonly Dictionary<string, Delegate> mKept = new Dictionary<string, Delegate>();
 
-    private static T Keep<T>(string aKey, T aDelegate) where T : Delegate
-    {
-        lock (mKept)
-            mKept[aKey] = aDelegate;
-        return aDelegate;
-    }
+    private static T Keep<T>(string aKey, T aDelegate) where T : Delegate { mKept[aKey] = aDelegate; return aDelegate; }
 
-    private static T Drop<T>(T aResult, params string[] aKeys)
-    {
-        lock (mKept)
-            foreach (string lKey in aKeys)
-                mKept.Remove(lKey);
-        return aResult;
-    }
+    private static T Drop<T>(T aResult, params string[] aKeys) { foreach (string lKey in aKeys) mKept.Remove(lKey); return aResult; }
 
     public static bool ArtInitialize(UInt16 aVersion) => InternalCapi.ArtInitialize(aVersion);
     public static bool ArtInitializeDetailed(UInt16 aVersion, IntPtr aMalloc, IntPtr aRealloc, IntPtr aFree, byte aHeapFlags, UInt64 aLimit) => InternalCapi.ArtInitializeDetailed(aVersion, aMalloc, aRealloc, aFree, aHeapFlags, aLimit);

@@ -32,9 +32,7 @@ public delegate void NamedWeakTypeDelegate([MarshalAs(UnmanagedType.CustomMarsha
 public delegate bool ScriptDelegate(UInt32 aObjectId, [MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(Utf8Marshaler))] string aScript);
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 public delegate void ConverterDelegate(UInt16 aTypeId, IntPtr aData, UInt32 aSizeByte);
-/// <summary>
-/// aArgs points to aArgCount Native.WeakType values that native code owns for the call.
-/// </summary>
+/// <summary>aArgs: aArgCount Native.WeakType values, owned by native code for the call.</summary>
 [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
 public delegate Native.WeakType ExpressoNativeDelegate([MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef = typeof(Utf8Marshaler))] string aName, IntPtr aArgs, UInt32 aArgCount);
 
@@ -50,9 +48,7 @@ public static class Native
     public struct ExportConfig { public ExchangeFormat mFormat; public UInt32 mCustomId; }
     [StructLayout(LayoutKind.Sequential)]
     public struct ImportConfig { public ExchangeFormat mFormat; public UInt32 mCustomId; }
-    /// <summary>
-    /// mType: 0 none, 1 bool (in mInteger), 2 int, 3 float, 4 string (UTF-8 in mString).
-    /// </summary>
+    /// <summary>mType: 0 none, 1 bool (in mInteger), 2 int, 3 float, 4 string (UTF-8 in mString).</summary>
     [StructLayout(LayoutKind.Sequential)]
     public struct WeakType { public Int32 mType; public Int64 mInteger; public Double mFloat; public IntPtr mString; }
 }

@@ -1,7 +1,5 @@
-/*
- * Stand-in for the native engine (see stub.h): runtime start and stop, engine memory, plugins,
- * logging, the last error, item tables, repositories, regions, texts and blobs.
- */
+/* Stand-in for the native engine (see stub.h): runtime, memory, plugins, logs, last error, tables,
+ * repositories, regions, texts and blobs. */
 #include "stub.h"
 #include <dlfcn.h>
 #include <execinfo.h>
@@ -19,7 +17,7 @@ static LogFn gLogFn, gLogFor[3];
 static MallocFn gMalloc;
 static FreeFn gFree;
 static uint64_t gLimit, gOutstanding;
-Repo* gRepos[256];
+static Repo* gRepos[256];
 static int gActive = -1;
 
 void SetError(const char* aFormat, ...)
@@ -38,7 +36,7 @@ void ArtClearLastError(void) { gHasError = false; }
 void* Alloc(size_t aSize)
 {
     void* lResult = calloc(1, aSize ? aSize : 1);
-    if (!lResult) { fputs("stub: out of memory\n", stderr); abort(); }
+    if (!lResult) abort();
     return lResult;
 }
 
@@ -205,7 +203,17 @@ bool ArtIsRepositoryValid(void) { return ActiveRepo() != NULL; }
 bool ArtIsRepositoryActive(uint8_t aRepositoryId) { return gActive == aRepositoryId; }
 uint8_t ArtGetActiveRepositoryId(void) { return gActive < 0 ? 0 : (uint8_t)gActive; }
 
-void FreeRepoData(Repo* aRepo)
+/* Drops the texts or blobs of one region, or all of them for -1. */
+static void DropBlobs(Table* aTable, int aRegionId)
+{
+    for (uint32_t i = aTable->mCount; i-- > 0;)
+    {
+        Blob* b = aTable->mSlots[i].mItem;
+        if (aRegionId < 0 || b->mRegion == aRegionId) { TableRemove(aTable, b->mId); free(b->mData); free(b); }
+    }
+}
+
+static void FreeRepoData(Repo* aRepo)
 {
     for (int k = 0; k < 2; k++)
     {
@@ -213,11 +221,8 @@ void FreeRepoData(Repo* aRepo)
         free(aRepo->mTypes[k].mSlots);
     }
     for (uint32_t i = 0; i < aRepo->mObjects.mCount; i++) FreeObject(aRepo->mObjects.mSlots[i].mItem);
-    for (uint32_t i = 0; i < aRepo->mTexts.mCount; i++) { Text* t = aRepo->mTexts.mSlots[i].mItem; free(t->mText); free(t); }
-    for (uint32_t i = 0; i < aRepo->mBlobs.mCount; i++) { Blob* b = aRepo->mBlobs.mSlots[i].mItem; free(b->mData); free(b); }
+    for (int k = 0; k < 2; k++) { DropBlobs(&aRepo->mBlobs[k], -1); free(aRepo->mBlobs[k].mSlots); }
     free(aRepo->mObjects.mSlots);
-    free(aRepo->mTexts.mSlots);
-    free(aRepo->mBlobs.mSlots);
     memset(aRepo, 0, sizeof(Repo));
 }
 
@@ -245,9 +250,7 @@ bool ArtShutdown(void)
     ArtShutdownExpresso();
     ArtReleaseLog();
     gInitialized = false;
-    gMalloc = NULL;
-    gFree = NULL;
-    gLimit = 0;
+    gMalloc = NULL, gFree = NULL, gLimit = 0;
     return true;
 }
 
@@ -279,40 +282,35 @@ void ArtDropRegionData(uint16_t aRegionId)
         Object* o = lRepo->mObjects.mSlots[i].mItem;
         if (o->mRegion == aRegionId) FreeObject(TableRemove(&lRepo->mObjects, o->mId));
     }
-    for (uint32_t i = lRepo->mTexts.mCount; i-- > 0;)
-    {
-        Text* t = lRepo->mTexts.mSlots[i].mItem;
-        if (t->mRegion == aRegionId) { TableRemove(&lRepo->mTexts, t->mId); free(t->mText); free(t); }
-    }
-    for (uint32_t i = lRepo->mBlobs.mCount; i-- > 0;)
-    {
-        Blob* b = lRepo->mBlobs.mSlots[i].mItem;
-        if (b->mRegion == aRegionId) { TableRemove(&lRepo->mBlobs, b->mId); free(b->mData); free(b); }
-    }
+    DropBlobs(&lRepo->mBlobs[0], aRegionId);
+    DropBlobs(&lRepo->mBlobs[1], aRegionId);
 }
 
-/* Texts */
-void ArtCreateText(uint32_t aTextId, const char* aText)
+/* Texts and blobs: one kind of item each (0 text, 1 blob); a text's bytes end in its NUL. */
+static void PutBlob(int aKind, uint32_t aId, const void* aData, uint32_t aSizeByte)
 {
     Repo* lRepo = RepoOrFail();
     if (!lRepo) return;
-    Text* lText = TableGet(&lRepo->mTexts, aTextId);
-    if (!lText) TablePut(&lRepo->mTexts, aTextId, lText = Alloc(sizeof(Text)));
-    free(lText->mText);
-    *lText = (Text){ aTextId, lRepo->mOpenRegion, CopyText(aText ? aText : "") };
+    Blob* lBlob = TableGet(&lRepo->mBlobs[aKind], aId);
+    if (!lBlob) TablePut(&lRepo->mBlobs[aKind], aId, lBlob = Alloc(sizeof(Blob)));
+    free(lBlob->mData);
+    *lBlob = (Blob){ aId, aSizeByte, memcpy(Alloc(aSizeByte), aData, aData ? aSizeByte : 0), lRepo->mOpenRegion };
 }
 
-static Text* FindText(uint32_t aTextId) { Repo* lRepo = ActiveRepo(); return lRepo ? TableGet(&lRepo->mTexts, aTextId) : NULL; }
-bool ArtIsTextRegistered(uint32_t aTextId) { return FindText(aTextId) != NULL; }
-const char* ArtDebug_TryGetString(uint32_t aTextId) { Text* lText = FindText(aTextId); return lText ? lText->mText : NULL; }
+static Blob* FindBlob(int aKind, uint32_t aId) { Repo* lRepo = ActiveRepo(); return lRepo ? TableGet(&lRepo->mBlobs[aKind], aId) : NULL; }
 
-const char* ArtGetText(uint32_t aTextId)
+static Blob* BlobOrFail(int aKind, uint32_t aId)
 {
     if (!RepoOrFail()) return NULL;
-    Text* lText = FindText(aTextId);
-    if (!lText) FAIL(NULL, "no text %u", aTextId);
-    return lText->mText;
+    Blob* lBlob = FindBlob(aKind, aId);
+    if (!lBlob) FAIL(NULL, "no %s %u", aKind ? "blob" : "text", aId);
+    return lBlob;
 }
+
+void ArtCreateText(uint32_t aTextId, const char* aText) { PutBlob(0, aTextId, aText ? aText : "", aText ? strlen(aText) + 1 : 1); }
+bool ArtIsTextRegistered(uint32_t aTextId) { return FindBlob(0, aTextId) != NULL; }
+const char* ArtDebug_TryGetString(uint32_t aTextId) { Blob* b = FindBlob(0, aTextId); return b ? (char*)b->mData : NULL; }
+const char* ArtGetText(uint32_t aTextId) { Blob* b = BlobOrFail(0, aTextId); return b ? (char*)b->mData : NULL; }
 
 /* 32-bit FNV-1a of the UTF-8 bytes. */
 uint32_t ArtCalculateTextId(const char* aText)
@@ -322,43 +320,26 @@ uint32_t ArtCalculateTextId(const char* aText)
     return lHash;
 }
 
-/* Blobs */
-void ArtCreateBlob(uint32_t aBlobId, const uint8_t* aData, uint32_t aSizeByte)
-{
-    Repo* lRepo = RepoOrFail();
-    if (!lRepo) return;
-    Blob* lBlob = TableGet(&lRepo->mBlobs, aBlobId);
-    if (!lBlob) TablePut(&lRepo->mBlobs, aBlobId, lBlob = Alloc(sizeof(Blob)));
-    free(lBlob->mData);
-    *lBlob = (Blob){ aBlobId, aSizeByte, memcpy(Alloc(aSizeByte), aData, aData ? aSizeByte : 0), lRepo->mOpenRegion };
-}
-
-bool ArtIsBlobRegistered(uint32_t aBlobId) { Repo* lRepo = ActiveRepo(); return lRepo && TableGet(&lRepo->mBlobs, aBlobId); }
-
-Blob* ArtGetBlob(uint32_t aBlobId)
-{
-    Repo* lRepo = RepoOrFail();
-    Blob* lBlob = lRepo ? TableGet(&lRepo->mBlobs, aBlobId) : NULL;
-    if (lRepo && !lBlob) FAIL(NULL, "no blob %u", aBlobId);
-    return lBlob;
-}
+void ArtCreateBlob(uint32_t aBlobId, const uint8_t* aData, uint32_t aSizeByte) { PutBlob(1, aBlobId, aData, aSizeByte); }
+bool ArtIsBlobRegistered(uint32_t aBlobId) { return FindBlob(1, aBlobId) != NULL; }
+Blob* ArtGetBlob(uint32_t aBlobId) { return BlobOrFail(1, aBlobId); }
 
 void ArtForEachText(void (*aFunction)(const char*), uint16_t aRegionId)
 {
     Repo* lRepo = RepoOrFail();
-    for (uint32_t i = 0; lRepo && i < lRepo->mTexts.mCount; i++)
+    for (uint32_t i = 0; lRepo && i < lRepo->mBlobs[0].mCount; i++)
     {
-        Text* t = lRepo->mTexts.mSlots[i].mItem;
-        if (t->mRegion == aRegionId) aFunction(t->mText);
+        Blob* b = lRepo->mBlobs[0].mSlots[i].mItem;
+        if (b->mRegion == aRegionId) aFunction((char*)b->mData);
     }
 }
 
 void ArtForEachBlob(void (*aFunction)(uint32_t, uint8_t*, uint32_t), uint16_t aRegionId)
 {
     Repo* lRepo = RepoOrFail();
-    for (uint32_t i = 0; lRepo && i < lRepo->mBlobs.mCount; i++)
+    for (uint32_t i = 0; lRepo && i < lRepo->mBlobs[1].mCount; i++)
     {
-        Blob* b = lRepo->mBlobs.mSlots[i].mItem;
+        Blob* b = lRepo->mBlobs[1].mSlots[i].mItem;
         if (b->mRegion == aRegionId) aFunction(b->mId, b->mData, b->mSizeByte);
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the native engine (see stub.h): export and import of the active repository in this
  * stand-in's own binary layout ("ASTB", version 1, then regions, types, objects, texts and blobs,
- * each a UInt32 count and its items), import of a file as one blob, and the import converters.
+ * each a UInt32 count and its items; a text keeps its NUL), import of a file as one blob, and the import converters.
  */
 #include "stub.h"
 
@@ -32,7 +32,7 @@ static void Put(Buffer* aBuffer, const void* aData, uint32_t aSize)
 }
 
 static void Put32(Buffer* aBuffer, uint32_t aValue) { Put(aBuffer, &aValue, 4); }
-static void PutText(Buffer* aBuffer, const char* aText) { Put32(aBuffer, strlen(aText)); Put(aBuffer, aText, strlen(aText)); }
+static void PutText(Buffer* aBuffer, const char* aText) { Put32(aBuffer, strlen(aText) + 1); Put(aBuffer, aText, strlen(aText) + 1); }
 
 static int Export(ExchangeConfig* aConfig, Buffer* aOut)
 {
@@ -41,7 +41,7 @@ static int Export(ExchangeConfig* aConfig, Buffer* aOut)
     if (aConfig->mFormat) FAIL(ENoFormat, "no exporter for format %d (custom id %u)", aConfig->mFormat, aConfig->mCustomId);
     Repo* lRepo = RepoOrFail();
     if (!lRepo) return ENoRepository;
-    uint32_t lDone = 0, lTotal = lRepo->mTypes[0].mCount + lRepo->mTypes[1].mCount + lRepo->mObjects.mCount + lRepo->mTexts.mCount + lRepo->mBlobs.mCount;
+    uint32_t lDone = 0, lTotal = lRepo->mTypes[0].mCount + lRepo->mTypes[1].mCount + lRepo->mObjects.mCount + lRepo->mBlobs[0].mCount + lRepo->mBlobs[1].mCount;
     Put(aOut, "ASTB", 4);
     Put32(aOut, 1);
     Put32(aOut, lRepo->mMaxRegion / 8 + 1);
@@ -72,19 +72,15 @@ static int Export(ExchangeConfig* aConfig, Buffer* aOut)
         Put(aOut, (uint32_t[]){ o->mId, o->mKind, o->mClassId, o->mTemplateId, o->mRegion, o->mParent, lSize }, 28);
         Put(aOut, o->mKind >= KListPrototype ? (void*)o->mReferences : o->mData, lSize);
     }
-    Put32(aOut, lRepo->mTexts.mCount);
-    for (uint32_t i = 0; i < lRepo->mTexts.mCount; i++, gExportProgress = (float)++lDone / lTotal)
+    for (int k = 0; k < 2; k++)
     {
-        Text* t = lRepo->mTexts.mSlots[i].mItem;
-        Put(aOut, (uint32_t[]){ t->mId, t->mRegion }, 8);
-        PutText(aOut, t->mText);
-    }
-    Put32(aOut, lRepo->mBlobs.mCount);
-    for (uint32_t i = 0; i < lRepo->mBlobs.mCount; i++, gExportProgress = (float)++lDone / lTotal)
-    {
-        Blob* b = lRepo->mBlobs.mSlots[i].mItem;
-        Put(aOut, (uint32_t[]){ b->mId, b->mRegion, b->mSizeByte }, 12);
-        Put(aOut, b->mData, b->mSizeByte);
+        Put32(aOut, lRepo->mBlobs[k].mCount);
+        for (uint32_t i = 0; i < lRepo->mBlobs[k].mCount; i++, gExportProgress = (float)++lDone / lTotal)
+        {
+            Blob* b = lRepo->mBlobs[k].mSlots[i].mItem;
+            Put(aOut, (uint32_t[]){ b->mId, b->mRegion, b->mSizeByte }, 12);
+            Put(aOut, b->mData, b->mSizeByte);
+        }
     }
     gExportProgress = 1;
     gExportDone = true;
@@ -121,13 +117,14 @@ static const uint8_t* Take(Reader* aReader, uint32_t aSize)
 
 static uint32_t Take32(Reader* aReader) { const uint8_t* p = Take(aReader, 4); return p ? ReadU32(p) : 0; }
 
-static char* TakeText(Reader* aReader)
+/* A text in the stream keeps its NUL; one without it marks the reader bad. */
+static const char* TakeText(Reader* aReader)
 {
     uint32_t lSize = Take32(aReader);
-    const uint8_t* p = Take(aReader, lSize);
-    char* lText = Alloc(p ? lSize + 1 : 1);
-    if (p) memcpy(lText, p, lSize);
-    return lText;
+    const char* p = (const char*)Take(aReader, lSize);
+    if (p && lSize && !p[lSize - 1]) return p;
+    aReader->mBad = true;
+    return "";
 }
 
 static bool ImportType(Repo* aRepo, int aKind, Reader* aReader)
@@ -136,17 +133,15 @@ static bool ImportType(Repo* aRepo, int aKind, Reader* aReader)
     t->mId = Take32(aReader);
     t->mBaseId = Take32(aReader);
     uint32_t lCount = Take32(aReader);
-    t->mName = TakeText(aReader);
+    t->mName = CopyText(TakeText(aReader));
     for (uint32_t m = 0; m < lCount && !aReader->mBad; m++)
     {
         uint32_t lType = Take32(aReader), lArraySize = Take32(aReader), lMetaCount = Take32(aReader);
-        char* lName = TakeText(aReader);
+        Member* lMember = AddMember(t, TakeText(aReader), lType, lArraySize);
         const uint8_t* lMeta = Take(aReader, lMetaCount * sizeof(Meta));
-        Member* lMember = AddMember(t, lName, lType, lArraySize);
         if (lMeta) AddMetadata(lMember, (const Meta*)lMeta, lMetaCount);
-        free(lName);
     }
-    for (uint32_t f = 0, lFeatures = Take32(aReader); f < lFeatures && !aReader->mBad; f++) { char* lName = TakeText(aReader); AddFeature(t, lName); free(lName); }
+    for (uint32_t f = 0, lFeatures = Take32(aReader); f < lFeatures && !aReader->mBad; f++) AddFeature(t, TakeText(aReader));
     if (!aReader->mBad && TablePut(&aRepo->mTypes[aKind], t->mId, t)) return true;
     if (!aReader->mBad) SetError("type id %u is used", t->mId);
     FreeType(t);
@@ -171,6 +166,9 @@ static bool ImportObject(Repo* aRepo, Reader* aReader)
     return true;
 }
 
+/* The items of one section: its UInt32 count, then each item while all goes well. */
+#define EACH_ITEM for (uint32_t i = 0, lCount = Take32(&r); i < lCount && lOk && !r.mBad; i++, gImportProgress = (float)r.mAt / r.mSize)
+
 int ArtImportStream(const uint8_t* aData, uint32_t aStreamSize, ExchangeConfig* aConfig)
 {
     gImportDone = false;
@@ -187,24 +185,18 @@ int ArtImportStream(const uint8_t* aData, uint32_t aStreamSize, ExchangeConfig* 
     uint16_t lOpenRegion = lRepo->mOpenRegion;
     bool lOk = true;
     for (int k = 0; k < 2; k++)
-        for (uint32_t i = 0, lCount = Take32(&r); i < lCount && lOk && !r.mBad; i++, gImportProgress = (float)r.mAt / r.mSize) lOk = ImportType(lRepo, k, &r);
-    for (uint32_t i = 0, lCount = Take32(&r); i < lCount && lOk && !r.mBad; i++, gImportProgress = (float)r.mAt / r.mSize) lOk = ImportObject(lRepo, &r);
-    for (uint32_t i = 0, lCount = Take32(&r); i < lCount && lOk && !r.mBad; i++, gImportProgress = (float)r.mAt / r.mSize)
-    {
-        uint32_t lId = Take32(&r);
-        lRepo->mOpenRegion = Take32(&r);
-        char* lText = TakeText(&r);
-        if (!r.mBad) ArtCreateText(lId, lText);
-        free(lText);
-    }
-    for (uint32_t i = 0, lCount = Take32(&r); i < lCount && lOk && !r.mBad; i++, gImportProgress = (float)r.mAt / r.mSize)
-    {
-        uint32_t lId = Take32(&r);
-        lRepo->mOpenRegion = Take32(&r);
-        uint32_t lSize = Take32(&r);
-        const uint8_t* lData = Take(&r, lSize);
-        if (lData) ArtCreateBlob(lId, lData, lSize);
-    }
+        EACH_ITEM lOk = ImportType(lRepo, k, &r);
+    EACH_ITEM lOk = ImportObject(lRepo, &r);
+    for (int k = 0; k < 2; k++)
+        EACH_ITEM
+        {
+            uint32_t lId = Take32(&r);
+            lRepo->mOpenRegion = Take32(&r);
+            uint32_t lSize = Take32(&r);
+            const uint8_t* lData = Take(&r, lSize);
+            if (lData && k) ArtCreateBlob(lId, lData, lSize);
+            else if (lData && lSize && !lData[lSize - 1]) ArtCreateText(lId, (const char*)lData);
+        }
     lRepo->mOpenRegion = lOpenRegion;
     if (r.mBad) FAIL(EData, "the stream ends inside an item at byte %u", r.mAt);
     if (!lOk) return EData;

@@ -1,8 +1,5 @@
-/*
- * Stand-in for the native engine (see stub.h): the small expression language. Statements are
- * separated by ';' and the last one's value is the result; values are WeakTypes. Variables live
- * in namespaces under the global one, and calls go to bound functions.
- */
+/* Stand-in for the native engine (see stub.h): the expression language, its variables, namespaces
+ * and bound functions. */
 #include "stub.h"
 #include <ctype.h>
 #include <math.h>
@@ -12,18 +9,19 @@ typedef void (*NamedFn)(const char* aName, void* aPointer);
 typedef struct Var { char* mName; WeakType mValue; struct Var* mNext; } Var;
 typedef struct Ns { char* mName; uint8_t mKind; uint32_t mObjectId; Var* mVars; struct Ns *mChildren, *mNext; } Ns;
 typedef struct Fn { char* mName; NativeFn mFn; struct Fn* mNext; } Fn;
-typedef struct Node { char mOp; uint32_t mPos; WeakType mValue; char* mName; struct Node** mKids; uint32_t mCount; } Node;
 
 static Ns* gRoot;
 static Ns** gStates;
 static uint32_t gStateCount;
 static Fn* gFns;
 static NativeFn gUnknown;
-static bool gStrict, gAutoCreate = true;
+static bool gStrict, gAutoCreate = true, gEval, gConst;
 static char** gArena;
 static uint32_t gArenaCount;
 static const char *gSource, *gAt, *gErrorAt;
 static char gParseError[128];
+static uint32_t gErrorNumber, gCulpritCount;
+static char** gCulprits;
 
 /* Strings made while evaluating live until the next evaluation starts. */
 static char* Keep(char* aText)
@@ -118,6 +116,13 @@ static Ns* FindNs(const char* aPath, size_t aLength)
     return lNs;
 }
 
+static Ns* NsOrFail(const char* aPath)
+{
+    Ns* lNs = FindNs(aPath, strlen(aPath));
+    if (!lNs) FAIL(NULL, "no namespace %s", aPath);
+    return lNs;
+}
+
 /* Splits "a.b.var" into namespace a.b and the leaf name var. */
 static Ns* Parent(const char* aName, const char** aLeaf)
 {
@@ -159,38 +164,15 @@ static Fn** FnSlot(const char* aName)
     return lSlot;
 }
 
-/* Parser: one function a precedence level, from ';' down to a primary. */
-static void FreeNodeTree(Node* aNode)
+/*
+ * Parser and evaluator in one: one function a precedence level, from ';' down to a primary. With
+ * gEval off a pass only checks the syntax (and, with gConst, refuses assignment) and may collect
+ * culprits; a parsed node is the checked text, run again on each execution.
+ */
+static bool SyntaxError(const char* aMessage, uint32_t aNumber)
 {
-    if (!aNode) return;
-    for (uint32_t i = 0; i < aNode->mCount; i++) FreeNodeTree(aNode->mKids[i]);
-    free(aNode->mKids);
-    free(aNode->mName);
-    free(aNode->mValue.mString);
-    free(aNode);
-}
-
-static Node* ParseError(const char* aMessage)
-{
-    if (!gErrorAt) { gErrorAt = gAt; snprintf(gParseError, sizeof gParseError, "%s", aMessage); }
-    return NULL;
-}
-
-static Node* NewNode(char aOp, const char* aAt)
-{
-    Node* lNode = Alloc(sizeof(Node));
-    lNode->mOp = aOp;
-    lNode->mPos = aAt - gSource;
-    return lNode;
-}
-
-/* Adds aKid to aNode; a missing kid fails the whole node. */
-static Node* AddKid(Node* aNode, Node* aKid)
-{
-    if (!aNode || !aKid) { FreeNodeTree(aNode); FreeNodeTree(aKid); return NULL; }
-    aNode->mKids = realloc(aNode->mKids, (aNode->mCount + 1) * sizeof(Node*));
-    aNode->mKids[aNode->mCount++] = aKid;
-    return aNode;
+    if (!gErrorAt) { gErrorAt = gAt; gErrorNumber = aNumber; snprintf(gParseError, sizeof gParseError, "%s", aMessage); }
+    return false;
 }
 
 static void Skip(void) { while (isspace((unsigned char)*gAt)) gAt++; }
@@ -211,139 +193,91 @@ static size_t NameLength(const char* aAt)
     return n;
 }
 
-static Node* ParseAssign(void);
-static Node* ParseUnary(void);
-static const char* gOps[] = { "||", "&&", "==", "!=", "<=", ">=", "<", ">", "+", "-", "*", "/", "%" };
-static const int gLevels[] = { 0, 1, 2, 2, 3, 3, 3, 3, 4, 4, 5, 5, 5 };
-static const char gCodes[] = "|&ENLG<>+-*/%";
-
-static Node* ParseBinary(int aLevel)
+/* Names that are neither variables nor bound functions, each once. */
+static void AddCulprit(const char* aName)
 {
-    Node* lLeft = aLevel == 6 ? ParseUnary() : ParseBinary(aLevel + 1);
-    for (int i = 0; lLeft && i < 13; i++)
-    {
-        const char* lAt = (Skip(), gAt);
-        if (gLevels[i] != aLevel || !Accept(gOps[i])) continue;
-        lLeft = AddKid(AddKid(NewNode(gCodes[i], lAt), lLeft), ParseBinary(aLevel + 1));
-        i = -1;
-    }
-    return lLeft;
+    for (uint32_t i = 0; i < gCulpritCount; i++) if (!strcmp(gCulprits[i], aName)) return;
+    gCulprits = realloc(gCulprits, (gCulpritCount + 2) * sizeof(char*));
+    gCulprits[gCulpritCount++] = CopyText(aName);
+    gCulprits[gCulpritCount] = NULL;
 }
 
-static Node* ParsePrimary(void)
+static bool ParseAssign(WeakType* aOut);
+
+static bool Call(const char* aName, WeakType* aOut)
+{
+    WeakType lArgs[16];
+    uint32_t lCount = 0;
+    Fn* lFn = *FnSlot(aName);
+    if (gCulprits && !lFn) AddCulprit(aName);
+    if (!Accept(")"))
+        do
+        {
+            if (lCount == 16) return SyntaxError("more than 16 arguments", 1);
+            if (!ParseAssign(&lArgs[lCount++])) return false;
+        } while (Accept(","));
+    if (lCount && !Accept(")")) return SyntaxError("')' expected", 1);
+    if (!gEval) return true;
+    if (!lFn && !gUnknown) FAIL(false, "unknown function %s", aName);
+    *aOut = (lFn ? lFn->mFn : gUnknown)(aName, lArgs, lCount);
+    if (aOut->mType == WString) aOut->mString = Keep(CopyText(aOut->mString ? aOut->mString : ""));
+    if (aOut->mType == WNone && !ArtHasLastError()) SetError("function %s gave no value", aName);
+    return aOut->mType != WNone;
+}
+
+static bool ParsePrimary(WeakType* aOut)
 {
     Skip();
     const char* lAt = gAt;
     size_t lName = NameLength(gAt);
     char* lEnd;
-    if (Accept("("))
-    {
-        Node* lNode = ParseAssign();
-        return lNode && !Accept(")") ? (FreeNodeTree(lNode), ParseError("')' expected")) : lNode;
-    }
+    *aOut = None();
+    if (Accept("(")) return ParseAssign(aOut) && (Accept(")") || SyntaxError("')' expected", 1));
     if (*gAt == '"')
     {
         const char* lClose = strchr(gAt + 1, '"');
-        if (!lClose) return ParseError("unterminated string");
-        Node* lNode = NewNode('v', lAt);
-        lNode->mValue = (WeakType){ WString, 0, 0, strndup(gAt + 1, lClose - gAt - 1) };
+        if (!lClose) return SyntaxError("unterminated string", 1);
+        *aOut = (WeakType){ WString, 0, 0, Keep(strndup(gAt + 1, lClose - gAt - 1)) };
         gAt = lClose + 1;
-        return lNode;
+        return true;
     }
     if (isdigit((unsigned char)*gAt) || (*gAt == '.' && isdigit((unsigned char)gAt[1])))
     {
-        Node* lNode = NewNode('v', lAt);
         long long lInteger = strtoll(gAt, &lEnd, 10);
-        if (*lEnd == '.' || *lEnd == 'e' || *lEnd == 'E') lNode->mValue = Float(strtod(gAt, &lEnd));
-        else lNode->mValue = Int(lInteger, WInt);
+        *aOut = *lEnd == '.' || *lEnd == 'e' || *lEnd == 'E' ? Float(strtod(gAt, &lEnd)) : Int(lInteger, WInt);
         gAt = lEnd;
-        return lNode;
+        return true;
     }
-    if (!lName) return ParseError(*gAt ? "unexpected character" : "unexpected end");
+    if (!lName) return SyntaxError(*gAt ? "unexpected character" : "unexpected end", 1);
     gAt += lName;
-    if ((lName == 4 && !strncmp(lAt, "true", 4)) || (lName == 5 && !strncmp(lAt, "false", 5)))
-    {
-        Node* lNode = NewNode('v', lAt);
-        lNode->mValue = Int(lName == 4, WBool);
-        return lNode;
-    }
-    Node* lNode = NewNode(Accept("(") ? 'c' : 'n', lAt);
-    lNode->mName = strndup(lAt, lName);
-    if (lNode->mOp == 'c' && !Accept(")"))
-    {
-        do lNode = AddKid(lNode, ParseAssign()); while (lNode && Accept(","));
-        if (lNode && !Accept(")")) { FreeNodeTree(lNode); return ParseError("')' expected"); }
-    }
-    return lNode;
-}
-
-static Node* ParseUnary(void)
-{
-    const char* lAt = (Skip(), gAt);
-    if (Accept("!")) return AddKid(NewNode('!', lAt), ParseUnary());
-    if (Accept("-")) return AddKid(NewNode('u', lAt), ParseUnary());
-    return ParsePrimary();
-}
-
-static Node* ParseAssign(void)
-{
-    const char* lAt = (Skip(), gAt);
-    size_t lName = NameLength(gAt);
-    gAt += lName;
-    if (lName && Accept("="))
-    {
-        Node* lNode = NewNode('=', lAt);
-        lNode->mName = strndup(lAt, lName);
-        return AddKid(lNode, ParseAssign());
-    }
-    gAt = lAt;
-    return ParseBinary(0);
-}
-
-static Node* Parse(const char* aExpression)
-{
-    gSource = gAt = aExpression ? aExpression : "";
-    gErrorAt = NULL;
-    Node* lNode = NewNode(';', gAt);
-    do lNode = AddKid(lNode, ParseAssign()); while (lNode && Accept(";") && (Skip(), *gAt));
-    if (lNode && (Skip(), *gAt)) { FreeNodeTree(lNode); return ParseError("';' expected"); }
-    return lNode;
-}
-
-static const Node* FindAssignment(const Node* aNode)
-{
-    if (aNode->mOp == '=') return aNode;
-    for (uint32_t i = 0; i < aNode->mCount; i++) if (FindAssignment(aNode->mKids[i])) return FindAssignment(aNode->mKids[i]);
-    return NULL;
-}
-
-/* Evaluation */
-static bool Eval(const Node* aNode, WeakType* aOut);
-
-static bool Call(const Node* aNode, WeakType* aOut)
-{
-    WeakType lArgs[16];
-    Fn* lFn = *FnSlot(aNode->mName);
-    if (aNode->mCount > 16) FAIL(false, "too many arguments to %s", aNode->mName);
-    if (!lFn && !gUnknown) FAIL(false, "unknown function %s", aNode->mName);
-    for (uint32_t i = 0; i < aNode->mCount; i++) if (!Eval(aNode->mKids[i], &lArgs[i])) return false;
-    *aOut = (lFn ? lFn->mFn : gUnknown)(aNode->mName, lArgs, aNode->mCount);
-    if (aOut->mType == WString) aOut->mString = Keep(CopyText(aOut->mString ? aOut->mString : ""));
-    if (aOut->mType == WNone && !ArtHasLastError()) SetError("function %s gave no value", aNode->mName);
-    return aOut->mType != WNone;
-}
-
-static bool Compare(char aOp, double aDifference, WeakType* aOut)
-{
-    bool lResult = aOp == 'E' ? aDifference == 0 : aOp == 'N' ? aDifference != 0 : aOp == '<' ? aDifference < 0 :
-                   aOp == 'L' ? aDifference <= 0 : aOp == '>' ? aDifference > 0 : aDifference >= 0;
-    *aOut = Int(lResult, WBool);
+    char* lText = Keep(strndup(lAt, lName));
+    if (!strcmp(lText, "true") || !strcmp(lText, "false")) { *aOut = Int(*lText == 't', WBool); return true; }
+    if (Accept("(")) return Call(lText, aOut);
+    Var* lVar = FindVar(lText);
+    if (gCulprits && !lVar) AddCulprit(lText);
+    if (gEval && !lVar) FAIL(false, "no variable %s", lText);
+    if (lVar) *aOut = lVar->mValue;
     return true;
 }
 
-static bool Binary(char aOp, WeakType a, WeakType b, WeakType* aOut)
+static bool ParseUnary(WeakType* aOut)
 {
+    char lOp = Accept("!") ? '!' : Accept("-") ? '-' : 0;
+    if (!lOp) return ParsePrimary(aOut);
+    if (!ParseUnary(aOut)) return false;
+    if (!gEval) return true;
+    if (lOp == '!') { *aOut = Int(!Truthy(*aOut), WBool); return true; }
+    if (aOut->mType == WString) FAIL(false, "cannot negate a string");
+    *aOut = aOut->mType == WFloat ? Float(-aOut->mFloat) : Int(-aOut->mInteger, WInt);
+    return true;
+}
+
+/* aShort: a '&&' or '||' that its left side decides alone. */
+static bool Binary(char aOp, WeakType a, WeakType b, WeakType* aOut, bool aShort)
+{
+    if (aShort) { *aOut = Int(Truthy(a), WBool); return true; }
     if (gStrict && KindOf(a) != KindOf(b)) FAIL(false, "operator %c takes operands of one kind", aOp);
+    if (aOp == '&' || aOp == '|') { *aOut = Int(Truthy(b), WBool); return true; }
     if (aOp == '+' && (a.mType == WString || b.mType == WString))
     {
         const char *lA = ToText(a), *lB = ToText(b);
@@ -351,9 +285,14 @@ static bool Binary(char aOp, WeakType a, WeakType b, WeakType* aOut)
         *aOut = (WeakType){ WString, 0, 0, strcat(strcpy(lText, lA), lB) };
         return true;
     }
-    if (strchr("ENLG<>", aOp) && a.mType == WString && b.mType == WString) return Compare(aOp, strcmp(a.mString, b.mString), aOut);
-    if (a.mType == WString || b.mType == WString) FAIL(false, "operator %c does not take a string", aOp);
-    if (strchr("ENLG<>", aOp)) return Compare(aOp, Number(a) - Number(b), aOut);
+    bool lStrings = a.mType == WString && b.mType == WString, lCompare = strchr("ENLG<>", aOp) != NULL;
+    if ((a.mType == WString || b.mType == WString) && !(lStrings && lCompare)) FAIL(false, "operator %c does not take a string", aOp);
+    if (lCompare)
+    {
+        double d = lStrings ? strcmp(a.mString, b.mString) : Number(a) - Number(b);
+        *aOut = Int(aOp == 'E' ? d == 0 : aOp == 'N' ? d != 0 : aOp == '<' ? d < 0 : aOp == 'L' ? d <= 0 : aOp == '>' ? d > 0 : d >= 0, WBool);
+        return true;
+    }
     if ((aOp == '/' || aOp == '%') && Number(b) == 0) FAIL(false, "division by zero");
     if (a.mType == WFloat || b.mType == WFloat)
     {
@@ -366,130 +305,123 @@ static bool Binary(char aOp, WeakType a, WeakType b, WeakType* aOut)
     return true;
 }
 
-static bool Eval(const Node* aNode, WeakType* aOut)
+static const char* gOps[] = { "||", "&&", "==", "!=", "<=", ">=", "<", ">", "+", "-", "*", "/", "%" };
+static const int gLevels[] = { 0, 1, 2, 2, 3, 3, 3, 3, 4, 4, 5, 5, 5 };
+static const char gCodes[] = "|&ENLG<>+-*/%";
+
+static bool ParseBinary(int aLevel, WeakType* aOut)
 {
-    WeakType a, b;
-    switch (aNode->mOp)
+    WeakType b;
+    if (!(aLevel == 6 ? ParseUnary(aOut) : ParseBinary(aLevel + 1, aOut))) return false;
+    for (int i = 0; i < 13; i++)
     {
-    case 'v': *aOut = aNode->mValue; return true;
-    case 'c': return Call(aNode, aOut);
-    case ';':
-        for (uint32_t i = 0; i < aNode->mCount; i++) if (!Eval(aNode->mKids[i], aOut)) return false;
-        return true;
-    case 'n':
-    {
-        Var* lVar = FindVar(aNode->mName);
-        if (!lVar) FAIL(false, "no variable %s", aNode->mName);
-        *aOut = lVar->mValue;
-        return true;
+        if (gLevels[i] != aLevel || !Accept(gOps[i])) continue;
+        bool lEval = gEval, lShort = gEval && strchr("&|", gCodes[i]) && Truthy(*aOut) == (gCodes[i] == '|');
+        gEval = lEval && !lShort;
+        bool lOk = ParseBinary(aLevel + 1, &b);
+        gEval = lEval;
+        if (!lOk || (gEval && !Binary(gCodes[i], *aOut, b, aOut, lShort))) return false;
+        i = -1;
     }
-    case '=': return Eval(aNode->mKids[0], aOut) && SetVar(aNode->mName, aOut);
-    case '!': if (!Eval(aNode->mKids[0], &a)) return false; *aOut = Int(!Truthy(a), WBool); return true;
-    case 'u':
-        if (!Eval(aNode->mKids[0], &a)) return false;
-        if (a.mType == WString) FAIL(false, "cannot negate a string");
-        *aOut = a.mType == WFloat ? Float(-a.mFloat) : Int(-a.mInteger, WInt);
-        return true;
-    case '&': case '|':
-        if (!Eval(aNode->mKids[0], &a)) return false;
-        if (Truthy(a) == (aNode->mOp == '|')) { *aOut = Int(Truthy(a), WBool); return true; }
-        if (!Eval(aNode->mKids[1], &b)) return false;
-        if (gStrict && KindOf(a) != KindOf(b)) FAIL(false, "operator %c takes operands of one kind", aNode->mOp);
-        *aOut = Int(Truthy(b), WBool);
-        return true;
-    }
-    return Eval(aNode->mKids[0], &a) && Eval(aNode->mKids[1], &b) && Binary(aNode->mOp, a, b, aOut);
+    return true;
 }
 
-static WeakType Run(const Node* aNode, bool aConst)
+static bool ParseAssign(WeakType* aOut)
 {
-    WeakType lResult;
-    if (!aNode) FAIL(None(), "no expression");
-    if (aConst && FindAssignment(aNode)) FAIL(None(), "assignment in a constant expression");
-    return Eval(aNode, &lResult) ? lResult : None();
+    const char* lAt = (Skip(), gAt);
+    size_t lName = NameLength(gAt);
+    gAt += lName;
+    if (lName && Accept("="))
+    {
+        char* lTarget = Keep(strndup(lAt, lName));
+        if (gConst) { gAt = lAt; return SyntaxError("assignment in a constant expression", 2); }
+        return ParseAssign(aOut) && (!gEval || SetVar(lTarget, aOut));
+    }
+    gAt = lAt;
+    return ParseBinary(0, aOut);
 }
 
-static void Locate(uint32_t aPos, uint32_t* aLine, uint32_t* aCharIdx)
+static bool ParseAll(const char* aExpression, WeakType* aOut)
+{
+    gSource = gAt = aExpression ? aExpression : "";
+    gErrorAt = NULL;
+    do if (!ParseAssign(aOut)) return false; while (Accept(";") && (Skip(), *gAt));
+    return !(Skip(), *gAt) || SyntaxError("';' expected", 1);
+}
+
+static void Locate(const char* aAt, uint32_t* aLine, uint32_t* aCharIdx)
 {
     const char* lLineStart = gSource;
     *aLine = 1;
-    for (const char* p = gSource; p < gSource + aPos; p++) if (*p == '\n') { (*aLine)++; lLineStart = p + 1; }
-    *aCharIdx = gSource + aPos - lLineStart;
+    for (const char* p = gSource; p < aAt; p++) if (*p == '\n') { (*aLine)++; lLineStart = p + 1; }
+    *aCharIdx = aAt - lLineStart;
 }
 
-Node* ArtExpressoParse(const char* aExpression)
+/* A pass that only checks; a failure sets the last error when aReport says so. */
+static bool Check(const char* aExpression, bool aConst, bool aReport)
 {
+    WeakType lIgnored;
     uint32_t lLine, lCharIdx;
-    Node* lNode = Parse(aExpression);
-    if (!lNode) { Locate(gErrorAt - gSource, &lLine, &lCharIdx); FAIL(NULL, "%s at line %u, char %u", gParseError, lLine, lCharIdx); }
-    return lNode;
+    gEval = false;
+    gConst = aConst;
+    bool lOk = ParseAll(aExpression, &lIgnored);
+    gConst = false;
+    if (lOk || !aReport) return lOk;
+    Locate(gErrorAt, &lLine, &lCharIdx);
+    FAIL(false, "%s at line %u, char %u", gParseError, lLine, lCharIdx);
 }
-
-void* ArtExpressoFreeNode(Node* aNode) { FreeNodeTree(aNode); return NULL; }
-WeakType ArtExpressoExecuteParsed(const Node* aNode) { NewEvaluation(); return Run(aNode, false); }
-WeakType ArtExpressoExecuteParsedConst(const Node* aNode) { NewEvaluation(); return Run(aNode, true); }
 
 static WeakType Execute(const char* aExpression, bool aConst)
 {
+    WeakType lResult;
     NewEvaluation();
-    Node* lNode = ArtExpressoParse(aExpression);
-    WeakType lResult = lNode ? Run(lNode, aConst) : None();
-    FreeNodeTree(lNode);
-    return lResult;
+    if (!Check(aExpression, aConst, true)) return None();
+    gEval = true;
+    bool lOk = ParseAll(aExpression, &lResult);
+    gEval = false;
+    return lOk ? lResult : None();
 }
 
+char* ArtExpressoParse(const char* aExpression) { return Check(aExpression, false, true) ? CopyText(aExpression) : NULL; }
+void* ArtExpressoFreeNode(char* aNode) { free(aNode); return NULL; }
+WeakType ArtExpressoExecuteParsed(const char* aNode) { return Execute(aNode, false); }
+WeakType ArtExpressoExecuteParsedConst(const char* aNode) { return Execute(aNode, true); }
 WeakType ArtExpressoExecute(const char* aExpression) { return Execute(aExpression, false); }
 WeakType ArtExpressoExecuteConst(const char* aExpression) { return Execute(aExpression, true); }
 
 /* Error number 0 ok, 1 syntax, 2 assignment in a constant expression; the line goes to aContextBuffer. */
-static bool Validate(const char* aExpression, char* aMessageBuffer, int aMessageBufferSize, char* aContextBuffer, int aContextBufferSize, uint32_t* aErrorNumber, uint32_t* aLineNumber, uint32_t* aCharIdx, bool aConst)
-{
-    Node* lNode = Parse(aExpression);
-    const Node* lAssignment = lNode && aConst ? FindAssignment(lNode) : NULL;
-    uint32_t lPos = lNode ? (lAssignment ? lAssignment->mPos : 0) : (uint32_t)(gErrorAt - gSource);
-    *aErrorNumber = !lNode ? 1 : lAssignment ? 2 : 0;
-    *aLineNumber = *aCharIdx = 0;
-    if (*aErrorNumber) Locate(lPos, aLineNumber, aCharIdx);
-    const char* lLine = gSource + lPos - *aCharIdx;
-    if (aMessageBuffer && aMessageBufferSize > 0) snprintf(aMessageBuffer, aMessageBufferSize, "%s", !lNode ? gParseError : lAssignment ? "assignment in a constant expression" : "");
-    if (aContextBuffer && aContextBufferSize > 0) snprintf(aContextBuffer, aContextBufferSize, "%.*s", *aErrorNumber ? (int)strcspn(lLine, "\n") : 0, lLine);
-    FreeNodeTree(lNode);
-    return *aErrorNumber == 0;
-}
-
-bool ArtExpressoValidate(const char* aExpression, char* aMessageBuffer, int aMessageBufferSize, char* aContextBuffer, int aContextBufferSize, uint32_t* aErrorNumber, uint32_t* aLineNumber, uint32_t* aCharIdx, uint8_t aFlags)
-{
-    return Validate(aExpression, aMessageBuffer, aMessageBufferSize, aContextBuffer, aContextBufferSize, aErrorNumber, aLineNumber, aCharIdx, false);
-}
-
-bool ArtExpressoValidateConst(const char* aExpression, char* aMessageBuffer, int aMessageBufferSize, char* aContextBuffer, int aContextBufferSize, uint32_t* aErrorNumber, uint32_t* aLineNumber, uint32_t* aCharIdx, uint8_t aFlags)
-{
-    return Validate(aExpression, aMessageBuffer, aMessageBufferSize, aContextBuffer, aContextBufferSize, aErrorNumber, aLineNumber, aCharIdx, true);
-}
-
-/* Names that are neither variables nor bound functions, each once. */
-static void Culprits(const Node* aNode, char*** aList, uint32_t* aCount)
-{
-    bool lCulprit = (aNode->mOp == 'n' && !FindVar(aNode->mName)) || (aNode->mOp == 'c' && !*FnSlot(aNode->mName));
-    for (uint32_t i = 0; lCulprit && i < *aCount; i++) if (!strcmp((*aList)[i], aNode->mName)) lCulprit = false;
-    if (lCulprit) { *aList = realloc(*aList, (*aCount + 2) * sizeof(char*)); (*aList)[(*aCount)++] = CopyText(aNode->mName); (*aList)[*aCount] = NULL; }
-    for (uint32_t i = 0; i < aNode->mCount; i++) Culprits(aNode->mKids[i], aList, aCount);
-}
-
-char** ArtExpressoFindCulprits(const char* aExpression, uint32_t* aItemCount)
-{
-    char** lList = NULL;
-    Node* lNode = ArtExpressoParse(aExpression);
-    *aItemCount = 0;
-    if (lNode) { lList = Alloc(sizeof(char*)); Culprits(lNode, &lList, aItemCount); }
-    FreeNodeTree(lNode);
-    return lList;
-}
+#define VALIDATE(aName, aConst) \
+    bool aName(const char* aExpression, char* aMessageBuffer, int aMessageBufferSize, char* aContextBuffer, int aContextBufferSize, \
+               uint32_t* aErrorNumber, uint32_t* aLineNumber, uint32_t* aCharIdx, uint8_t aFlags) \
+    { \
+        bool lOk = Check(aExpression, aConst, false); \
+        *aErrorNumber = lOk ? 0 : gErrorNumber; \
+        *aLineNumber = *aCharIdx = 0; \
+        if (!lOk) Locate(gErrorAt, aLineNumber, aCharIdx); \
+        const char* lLine = lOk ? "" : gErrorAt - *aCharIdx; \
+        if (aMessageBuffer && aMessageBufferSize > 0) snprintf(aMessageBuffer, aMessageBufferSize, "%s", lOk ? "" : gParseError); \
+        if (aContextBuffer && aContextBufferSize > 0) snprintf(aContextBuffer, aContextBufferSize, "%.*s", (int)strcspn(lLine, "\n"), lLine); \
+        return lOk; \
+    }
+VALIDATE(ArtExpressoValidate, false)
+VALIDATE(ArtExpressoValidateConst, true)
 
 void ArtExpressoFreeCulprits(char** aArray)
 {
     for (char** p = aArray; p && *p; p++) free(*p);
     free(aArray);
+}
+
+char** ArtExpressoFindCulprits(const char* aExpression, uint32_t* aItemCount)
+{
+    gCulpritCount = 0;
+    gCulprits = Alloc(sizeof(char*));
+    bool lOk = Check(aExpression, false, true);
+    char** lList = gCulprits;
+    gCulprits = NULL;
+    *aItemCount = lOk ? gCulpritCount : 0;
+    if (!lOk) { ArtExpressoFreeCulprits(lList); lList = NULL; }
+    return lList;
 }
 
 void ArtExpressoSetStrictTyping(int aState) { gStrict = aState; }
@@ -518,7 +450,6 @@ bool ArtExpressoUnbind(const char* aName)
 bool ArtExpressoBindUnknownFunctionHandler(NativeFn aDelegate) { gUnknown = aDelegate; return true; }
 bool ArtExpressoUnbindUnknownFunctionHandler(void) { gUnknown = NULL; return true; }
 
-/* The bound families: len, upper, lower; abs, min, max, sqrt; str, int, float. */
 static WeakType Builtin(const char* aName, WeakType* aArgs, uint32_t aArgCount)
 {
     bool lTwo = !strcmp(aName, "min") || !strcmp(aName, "max");
@@ -566,8 +497,8 @@ WeakType ArtExpressoSetVar(const char* aVarName, const WeakType* aValue) { Var* 
 
 WeakType ArtExpressoSetHashedVar(const char* aNamespaceName, uint32_t aVarNameHash, const WeakType* aValue)
 {
-    Ns* lNs = aNamespaceName ? FindNs(aNamespaceName, strlen(aNamespaceName)) : Root();
-    if (!lNs) FAIL(None(), "no namespace %s", aNamespaceName);
+    Ns* lNs = aNamespaceName ? NsOrFail(aNamespaceName) : Root();
+    if (!lNs) return None();
     for (Var* v = lNs->mVars; v; v = v->mNext)
         if (ArtCalculateTextId(v->mName) == aVarNameHash) { SetValue(v, aValue); return v->mValue; }
     FAIL(None(), "no variable with hash %u", aVarNameHash);
@@ -615,9 +546,8 @@ bool ArtExpressoReleaseNamespace(const char* aNamespace) { return RemoveNs(aName
 
 bool ArtExpressoCloneNamespace(const char* aSourceNamespace, const char* aNewNamespace)
 {
-    Ns* lSource = FindNs(aSourceNamespace, strlen(aSourceNamespace));
-    if (!lSource) FAIL(false, "no namespace %s", aSourceNamespace);
-    return AddNs(aNewNamespace, lSource, 0, 0) != NULL;
+    Ns* lSource = NsOrFail(aSourceNamespace);
+    return lSource && AddNs(aNewNamespace, lSource, 0, 0);
 }
 
 /* Object namespaces are named by the decimal id: kind 1 for prototypes, 2 for instances. */
@@ -635,12 +565,7 @@ bool ArtExpressoCreateInstanceNamespace(uint32_t aInstanceId) { return ObjectNs(
 bool ArtExpressoReleasePrototypeNamespace(uint32_t aPrototypeId) { return ObjectNs(aPrototypeId, 1, false); }
 bool ArtExpressoReleaseInstanceNamespace(uint32_t aInstanceId) { return ObjectNs(aInstanceId, 2, false); }
 
-Ns* ArtExpressoGetNamespace(const char* aNamespaceName)
-{
-    Ns* lNs = FindNs(aNamespaceName, strlen(aNamespaceName));
-    if (!lNs) FAIL(NULL, "no namespace %s", aNamespaceName);
-    return lNs;
-}
+Ns* ArtExpressoGetNamespace(const char* aNamespaceName) { return NsOrFail(aNamespaceName); }
 
 Ns* ArtExpressoGetGlobalNamespace(void) { return Root(); }
 bool ArtExpressoClearGlobalNamespace(void) { FreeVars(Root()->mVars); gRoot->mVars = NULL; return true; }

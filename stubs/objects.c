@@ -1,7 +1,4 @@
-/*
- * Stand-in for the native engine (see stub.h): prototypes, instances, list prototypes and list
- * instances, which share one id space per repository, with their hierarchy and region walks.
- */
+/* Stand-in for the native engine (see stub.h): prototypes, instances and lists, with hierarchy and walks. */
 #include "stub.h"
 
 static const char* gObjectKinds[] = { "prototype", "instance", "list prototype", "list instance" };
@@ -20,7 +17,7 @@ uint32_t ClassSize(Repo* aRepo, Object* aObject) { Type* t = FindType(aRepo, 0, 
 uint32_t TemplateSize(Repo* aRepo, Object* aObject) { Type* t = FindType(aRepo, 1, aObject->mTemplateId); return t ? t->mSizeByte : 0; }
 
 /* A list's pointer is the object; a prototype's or instance's is its data. */
-static void* Pointer(Object* aObject) { return aObject->mKind >= KListPrototype ? (void*)aObject : aObject->mData; }
+static void* Pointer(Object* aObject) { return !aObject ? NULL : aObject->mKind >= KListPrototype ? (void*)aObject : aObject->mData; }
 
 Object* NewObject(Repo* aRepo, uint32_t aId, uint8_t aKind, uint16_t aClassId, uint16_t aTemplateId)
 {
@@ -44,7 +41,6 @@ static Object* ObjectOfKind(uint32_t aId, uint8_t aKind)
 }
 
 static bool IsKind(uint32_t aId, uint8_t aKind) { Object* o = FindObject(ActiveRepo(), aId); return o && o->mKind == aKind; }
-static void* PointerOf(Object* aObject) { return aObject ? Pointer(aObject) : NULL; }
 
 static void StoreData(uint32_t aObjectId, uint8_t aKind, bool aTemplate, const void* aData, uint32_t aDataSize)
 {
@@ -66,8 +62,8 @@ static void* ByName(uint16_t aClassId, const char* aName, uint32_t* aId, int aKi
     {
         Object* o = lRepo->mObjects.mSlots[i].mItem;
         if (o->mClassId != aClassId || o->mKind > KInstance || (aKind >= 0 && o->mKind != aKind)) continue;
-        Text* lText = TableGet(&lRepo->mTexts, ReadU32(o->mData + lMember->mInfo.mOffset));
-        if (lText && !strcmp(lText->mText, aName)) { *aId = o->mId; return o->mData; }
+        Blob* lText = TableGet(&lRepo->mBlobs[0], ReadU32(o->mData + lMember->mInfo.mOffset));
+        if (lText && !strcmp((char*)lText->mData, aName)) { *aId = o->mId; return o->mData; }
     }
     if (lRepo) FAIL(NULL, "no object of class %u named %s", aClassId, aName);
     return NULL;
@@ -75,19 +71,23 @@ static void* ByName(uint16_t aClassId, const char* aName, uint32_t* aId, int aKi
 
 uint32_t ReadU32(const uint8_t* aData) { uint32_t v; memcpy(&v, aData, 4); return v; }
 
-void* ArtCreateEmptyPrototype(uint32_t aNewPrototypeId, uint16_t aClassId, uint16_t aTemplateId) { return PointerOf(NewObject(RepoOrFail(), aNewPrototypeId, KPrototype, aClassId, aTemplateId)); }
-void ArtStorePrototypeClassData(uint32_t aObjectId, const void* aData, uint32_t aDataSize) { StoreData(aObjectId, KPrototype, false, aData, aDataSize); }
-void ArtStorePrototypeTemplateData(uint32_t aObjectId, const void* aData, uint32_t aDataSize) { StoreData(aObjectId, KPrototype, true, aData, aDataSize); }
-bool ArtIsPrototypeRegistered(uint32_t aPrototypeId) { return IsKind(aPrototypeId, KPrototype); }
-void* ArtGetPrototype(uint32_t aObjectId) { return PointerOf(ObjectOfKind(aObjectId, KPrototype)); }
+/* The prototype and instance entry points that differ only by kind. */
+#define OBJECT_CALLS(aKindName, aKind) \
+    void ArtStore##aKindName##ClassData(uint32_t aObjectId, const void* aData, uint32_t aDataSize) { StoreData(aObjectId, aKind, false, aData, aDataSize); } \
+    void ArtStore##aKindName##TemplateData(uint32_t aObjectId, const void* aData, uint32_t aDataSize) { StoreData(aObjectId, aKind, true, aData, aDataSize); } \
+    bool ArtIs##aKindName##Registered(uint32_t a##aKindName##Id) { return IsKind(a##aKindName##Id, aKind); } \
+    void* ArtGet##aKindName(uint32_t aObjectId) { return Pointer(ObjectOfKind(aObjectId, aKind)); } \
+    void* ArtGet##aKindName##ByName(uint16_t aClassId, const char* aName, uint32_t* aId) { return ByName(aClassId, aName, aId, aKind); }
+OBJECT_CALLS(Prototype, KPrototype)
+OBJECT_CALLS(Instance, KInstance)
+void* ArtCreateEmptyPrototype(uint32_t aNewPrototypeId, uint16_t aClassId, uint16_t aTemplateId) { return Pointer(NewObject(RepoOrFail(), aNewPrototypeId, KPrototype, aClassId, aTemplateId)); }
 void* ArtGetObjectByName(uint16_t aClassId, const char* aName, uint32_t* aId) { return ByName(aClassId, aName, aId, -1); }
-void* ArtGetPrototypeByName(uint16_t aClassId, const char* aName, uint32_t* aId) { return ByName(aClassId, aName, aId, KPrototype); }
 
 void* ArtCreateEmptyInstance(uint32_t aNewInstanceId, uint16_t aClassId, uint16_t aTemplateId, uint32_t aPrototypeId)
 {
     Object* lObject = NewObject(RepoOrFail(), aNewInstanceId, KInstance, aClassId, aTemplateId);
     if (lObject) lObject->mParent = aPrototypeId;
-    return PointerOf(lObject);
+    return Pointer(lObject);
 }
 
 void* ArtCreateNewInstance(uint32_t aNewInstanceId, uint16_t aClassId, uint16_t aTemplateId) { return ArtCreateEmptyInstance(aNewInstanceId, aClassId, aTemplateId, 0); }
@@ -107,20 +107,13 @@ void* ArtCreateInstanceFromPrototype(uint32_t aNewInstanceId, uint32_t aPrototyp
 {
     Object* lObject = CopyObject(aNewInstanceId, ObjectOfKind(aPrototypeId, KPrototype), KInstance);
     if (lObject) lObject->mParent = aPrototypeId;
-    return PointerOf(lObject);
+    return Pointer(lObject);
 }
 
-void* ArtCloneInstance(uint32_t aNewInstanceId, uint32_t aInstanceId) { return PointerOf(CopyObject(aNewInstanceId, ObjectOfKind(aInstanceId, KInstance), KInstance)); }
-void ArtStoreInstanceClassData(uint32_t aObjectId, const void* aData, uint32_t aDataSize) { StoreData(aObjectId, KInstance, false, aData, aDataSize); }
-void ArtStoreInstanceTemplateData(uint32_t aObjectId, const void* aData, uint32_t aDataSize) { StoreData(aObjectId, KInstance, true, aData, aDataSize); }
-bool ArtIsInstanceRegistered(uint32_t aInstanceId) { return IsKind(aInstanceId, KInstance); }
-void* ArtGetInstance(uint32_t aObjectId) { return PointerOf(ObjectOfKind(aObjectId, KInstance)); }
-void* ArtGetInstanceByName(uint16_t aClassId, const char* aName, uint32_t* aId) { return ByName(aClassId, aName, aId, KInstance); }
+void* ArtCloneInstance(uint32_t aNewInstanceId, uint32_t aInstanceId) { return Pointer(CopyObject(aNewInstanceId, ObjectOfKind(aInstanceId, KInstance), KInstance)); }
 
-void ArtReleaseInstance(uint32_t aInstanceId)
-{
-    if (ObjectOfKind(aInstanceId, KInstance)) FreeObject(TableRemove(&ActiveRepo()->mObjects, aInstanceId));
-}
+static void Release(uint32_t aId, uint8_t aKind) { if (ObjectOfKind(aId, aKind)) FreeObject(TableRemove(&ActiveRepo()->mObjects, aId)); }
+void ArtReleaseInstance(uint32_t aInstanceId) { Release(aInstanceId, KInstance); }
 
 /* Lists */
 static void Reserve(Object* aList, uint32_t aCount)
@@ -170,11 +163,7 @@ Object* ArtCloneListInstance(uint32_t aNewListId, uint32_t aListId)
     return lList;
 }
 
-void ArtReleaseListInstance(uint32_t aListPrototypeId)
-{
-    if (ObjectOfKind(aListPrototypeId, KListInstance)) FreeObject(TableRemove(&ActiveRepo()->mObjects, aListPrototypeId));
-}
-
+void ArtReleaseListInstance(uint32_t aListPrototypeId) { Release(aListPrototypeId, KListInstance); }
 bool ArtIsListInstanceRegistered(uint32_t aListPrototypeId) { return IsKind(aListPrototypeId, KListInstance); }
 Object* ArtGetListInstance(uint32_t aObjectId) { return ObjectOfKind(aObjectId, KListInstance); }
 void ArtListClear(Object* aList) { aList->mCount = 0; }
@@ -189,18 +178,16 @@ void ArtListInsert(Object* aList, const Reference* aReference, uint32_t aIndex)
 
 void ArtListAddReference(Object* aList, const Reference* aReference) { ArtListInsert(aList, aReference, aList->mCount); }
 
-/* The last element moves into the hole. */
-void ArtListRemove(Object* aList, uint32_t aIndex)
+/* Without aKeepOrder the last element moves into the hole. */
+static void Remove(Object* aList, uint32_t aIndex, bool aKeepOrder)
 {
     if (aIndex >= aList->mCount) FAIL(, "index %u is past the list's %u", aIndex, aList->mCount);
-    aList->mReferences[aIndex] = aList->mReferences[--aList->mCount];
+    if (aKeepOrder) memmove(aList->mReferences + aIndex, aList->mReferences + aIndex + 1, (--aList->mCount - aIndex) * sizeof(Reference));
+    else aList->mReferences[aIndex] = aList->mReferences[--aList->mCount];
 }
 
-void ArtListRemoveKeepOrder(Object* aList, uint32_t aIndex)
-{
-    if (aIndex >= aList->mCount) FAIL(, "index %u is past the list's %u", aIndex, aList->mCount);
-    memmove(aList->mReferences + aIndex, aList->mReferences + aIndex + 1, (--aList->mCount - aIndex) * sizeof(Reference));
-}
+void ArtListRemove(Object* aList, uint32_t aIndex) { Remove(aList, aIndex, false); }
+void ArtListRemoveKeepOrder(Object* aList, uint32_t aIndex) { Remove(aList, aIndex, true); }
 
 void RefsAdd(Refs* aRefs, uint32_t aId)
 {

@@ -1,7 +1,4 @@
-/*
- * Stand-in for the native engine (see stub.h): queries over the prototypes and instances of the
- * active repository, their filters and the combination of their results.
- */
+/* Stand-in for the native engine (see stub.h): queries over prototypes and instances. */
 #include "stub.h"
 
 enum { FObjectId, FClassId, FTemplateId, FPrototypeId, FRegion };
@@ -87,8 +84,8 @@ void ArtQueryExecute(Query* aQuery)
     }
 }
 
-/* Merges two id-ordered results; aKeep says, from (in first, in second), whether an id stays. */
-static void Combine(Query* aQuery, Query* aOther, bool (*aKeep)(bool, bool))
+/* Merges two id-ordered results; bit 2 * (in first) + (in second) of aKeep says whether an id stays. */
+static void Combine(Query* aQuery, Query* aOther, int aKeep)
 {
     Refs lOut = { 0 };
     Reference *a = aQuery->mResults.mItems, *b = aOther->mResults.mItems;
@@ -98,7 +95,7 @@ static void Combine(Query* aQuery, Query* aOther, bool (*aKeep)(bool, bool))
         bool lInA = i < na && (j >= nb || a[i].mObjectId <= b[j].mObjectId);
         bool lInB = j < nb && (i >= na || b[j].mObjectId <= a[i].mObjectId);
         uint32_t lId = lInA ? a[i].mObjectId : b[j].mObjectId;
-        if (aKeep(lInA, lInB)) RefsAdd(&lOut, lId);
+        if (aKeep >> (2 * lInA + lInB) & 1) RefsAdd(&lOut, lId);
         i += lInA;
         j += lInB;
     }
@@ -106,12 +103,9 @@ static void Combine(Query* aQuery, Query* aOther, bool (*aKeep)(bool, bool))
     aQuery->mResults = lOut;
 }
 
-static bool Either(bool aA, bool aB) { return aA || aB; }
-static bool OnlyFirst(bool aA, bool aB) { return aA && !aB; }
-static bool Both(bool aA, bool aB) { return aA && aB; }
-void ArtQueryJoin(Query* aQuery, Query* aQueryToJoin) { Combine(aQuery, aQueryToJoin, Either); }
-void ArtQueryDiff(Query* aQuery, Query* aQueryToDiff) { Combine(aQuery, aQueryToDiff, OnlyFirst); }
-void ArtQueryIntersect(Query* aQuery, Query* aQueryToIntersect) { Combine(aQuery, aQueryToIntersect, Both); }
+void ArtQueryJoin(Query* aQuery, Query* aQueryToJoin) { Combine(aQuery, aQueryToJoin, 14); }
+void ArtQueryDiff(Query* aQuery, Query* aQueryToDiff) { Combine(aQuery, aQueryToDiff, 4); }
+void ArtQueryIntersect(Query* aQuery, Query* aQueryToIntersect) { Combine(aQuery, aQueryToIntersect, 8); }
 
 Reference* ArtQueryGetResults(Query* aQuery, uint32_t* aCount)
 {

@@ -31,9 +31,8 @@ typedef struct { MemberInfo mInfo; Meta* mMeta; uint16_t mMetaCount; } Member;
 typedef struct { char* mName; uint16_t mId, mBaseId; uint32_t mSizeByte, mMemberCount; Member* mMembers; char** mFeatures; uint32_t mFeatureCount; } Type;
 /* A list's pointer is the object itself: {mId; mCount; mReferences}. */
 typedef struct { uint32_t mId, mCount; Reference* mReferences; uint32_t mCap, mParent; uint16_t mRegion, mClassId, mTemplateId; uint8_t mKind; uint8_t* mData; } Object;
-typedef struct { uint32_t mId; uint16_t mRegion; char* mText; } Text;
 typedef struct { uint32_t mId, mSizeByte; uint8_t* mData; uint16_t mRegion; } Blob;
-typedef struct { Table mTypes[2], mObjects, mTexts, mBlobs; uint16_t mOpenRegion, mMaxRegion; uint8_t mRegions[8192]; } Repo;
+typedef struct { Table mTypes[2], mObjects, mBlobs[2]; uint16_t mOpenRegion, mMaxRegion; uint8_t mRegions[8192]; } Repo;
 
 /* Sets the last error and returns aResult from the calling function. */
 #define FAIL(aResult, ...) do { SetError(__VA_ARGS__); return aResult; } while (0)
@@ -45,12 +44,10 @@ void* TableGet(Table* aTable, uint32_t aId);
 bool TablePut(Table* aTable, uint32_t aId, void* aItem);
 void* TableRemove(Table* aTable, uint32_t aId);
 
-extern Repo* gRepos[256];
 Repo* ActiveRepo(void);
 Repo* RepoOrFail(void);
 Repo* GetRepo(uint8_t aId);
 void KnowRegion(Repo* aRepo, uint16_t aRegionId);
-void FreeRepoData(Repo* aRepo);
 void FreeType(Type* aType);
 void FreeObject(Object* aObject);
 Type* FindType(Repo* aRepo, int aKind, uint16_t aId);

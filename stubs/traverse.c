@@ -1,8 +1,4 @@
-/*
- * Stand-in for the native engine (see stub.h): flow and member traverses. A traverse stands on
- * one object; an update finds its connections and, of those, the targets; a step moves to a
- * target and keeps the old object in a bounded history.
- */
+/* Stand-in for the native engine (see stub.h): flow and member traverses. */
 #include "stub.h"
 
 typedef bool (*ScriptFn)(uint32_t aObjectId, const char* aScript);
@@ -134,8 +130,8 @@ static bool Script(Traverse* aHandle, Repo* aRepo, Object* aObject, int aKind, M
 {
     bool lCondition = aHandle->mPhase == LCondition;
     if (aHandle->mMember ? !Listed(aHandle, aHandle->mPhase, aObject, aKind, aMember->mInfo.mName) : aMember->mInfo.mType != (lCondition ? MCondition : MOutcome)) return true;
-    Text* lText = TableGet(&aRepo->mTexts, aValue);
-    return (lCondition ? aHandle->mCondition : aHandle->mOutcome)(aObject->mId, lText ? lText->mText : "");
+    Blob* lText = TableGet(&aRepo->mBlobs[0], aValue);
+    return (lCondition ? aHandle->mCondition : aHandle->mOutcome)(aObject->mId, lText ? (char*)lText->mData : "");
 }
 
 void ArtTraverseUpdateWithFlags(Traverse* aHandle, uint8_t aUpdateFlags)
@@ -230,15 +226,16 @@ void ArtTraverseGetCurrentAsOut(Traverse* aHandle, Reference* aCurrentReference)
 
 void ArtFlowTraverseBindOnConnectionPart(Traverse* aHandle, ObjectFn aDelegate) { aHandle->mOnPart = aDelegate; }
 void ArtFlowTraverseBindOnVisit(Traverse* aHandle, ObjectFn aDelegate) { aHandle->mOnVisit = aDelegate; }
-void ArtFlowTraverseBindConditionEvaluator(Traverse* aHandle, ScriptFn aDelegate) { aHandle->mCondition = aDelegate; }
-void ArtFlowTraverseBindOutcomeEvaluator(Traverse* aHandle, ScriptFn aDelegate) { aHandle->mOutcome = aDelegate; }
-void ArtFlowTraverseSetResolveConfig(Traverse* aHandle, const ResolverConfig* aConfig) { aHandle->mConfig = *aConfig; }
+/* The evaluators and resolve config, alike for Flow and Member traverses. */
+#define KIND_CALLS(aKind) \
+    void Art##aKind##TraverseBindConditionEvaluator(Traverse* aHandle, ScriptFn aDelegate) { aHandle->mCondition = aDelegate; } \
+    void Art##aKind##TraverseBindOutcomeEvaluator(Traverse* aHandle, ScriptFn aDelegate) { aHandle->mOutcome = aDelegate; } \
+    void Art##aKind##TraverseSetResolveConfig(Traverse* aHandle, const ResolverConfig* aConfig) { aHandle->mConfig = *aConfig; }
+KIND_CALLS(Flow)
+KIND_CALLS(Member)
 Reference* ArtFlowTraverseGetConnections(Traverse* aHandle, uint32_t* aOutCount) { *aOutCount = aHandle->mConnections.mCount; return aHandle->mConnections.mItems; }
 
 void ArtMemberTraverseUseActiveRepository(Traverse* aHandle) { aHandle->mUseActive = true; }
-void ArtMemberTraverseBindConditionEvaluator(Traverse* aHandle, ScriptFn aDelegate) { aHandle->mCondition = aDelegate; }
-void ArtMemberTraverseBindOutcomeEvaluator(Traverse* aHandle, ScriptFn aDelegate) { aHandle->mOutcome = aDelegate; }
-void ArtMemberTraverseSetResolveConfig(Traverse* aHandle, const ResolverConfig* aConfig) { aHandle->mConfig = *aConfig; }
 /* Each <Verb>ClassMember / <Verb>TemplateMember pair adds a key to or removes one from one list. */
 #define MEMBER_CALLS(aVerb, aFunction, aList) \
     void ArtMemberTraverse##aVerb##ClassMember(Traverse* aHandle, uint16_t aClassId, const char* aName) { aFunction(aHandle, aList, 0, aClassId, aName); } \

@@ -1,7 +1,4 @@
-/*
- * Stand-in for the native engine (see stub.h): class and template types, built by Begin, Add and
- * End calls. Kind 0 is a class, kind 1 a template; both share one layout and one code path.
- */
+/* Stand-in for the native engine (see stub.h): class types (kind 0) and template types (kind 1). */
 #include "stub.h"
 
 static Type* gBuilding[2];
@@ -106,8 +103,6 @@ static void EndType(int aKind, const char* aName, uint16_t aId)
     if (!aId || !TablePut(&lRepo->mTypes[aKind], aId, lType)) { FreeType(lType); FAIL(, "%s type id %u is zero or used", gKindNames[aKind], aId); }
 }
 
-static uint32_t TypeSize(int aKind, uint16_t aId) { Type* lType = TypeOrFail(aKind, aId); return lType ? lType->mSizeByte : 0; }
-
 static MemberInfo* MemberAt(int aKind, uint16_t aId, uint32_t aByteOffset)
 {
     Type* lType = TypeOrFail(aKind, aId);
@@ -137,27 +132,19 @@ static uint16_t MemberMetadata(int aKind, uint16_t aId, const char* aName, Meta*
     return lCount;
 }
 
-void ArtBeginClassType(uint16_t aDeriveFromClassId) { BeginType(0, aDeriveFromClassId); }
-void ArtAddClassMember(const char* aName, uint32_t aMemberType, uint32_t aArraySize) { AddTypeMember(0, aName, aMemberType, aArraySize); }
-void ArtAddClassMemberMetadata(const Meta* aMetadata, uint16_t aMetadataCount) { AddTypeMetadata(0, aMetadata, aMetadataCount); }
-void ArtEndClassType(const char* aName, uint16_t aClassId) { EndType(0, aName, aClassId); }
-bool ArtIsClassRegistered(uint16_t aClassId) { return FindType(ActiveRepo(), 0, aClassId) != NULL; }
-uint32_t ArtGetClassSizeByte(uint16_t aClassId) { return TypeSize(0, aClassId); }
-Type* ArtGetClassType(uint16_t aClassId) { return TypeOrFail(0, aClassId); }
-MemberInfo* ArtGetClassMemberByIndex(uint16_t aClassId, uint32_t aByteOffset) { return MemberAt(0, aClassId, aByteOffset); }
-uint32_t ArtGetClassMemberList(uint16_t aClassId, MemberInfo* aList, uint32_t aCount) { return MemberList(0, aClassId, aList, aCount); }
-uint16_t ArtGetClassMemberMetadata(uint16_t aClassId, const char* aName, Meta* aArrayToCopyTo, uint32_t aArrayCount) { return MemberMetadata(0, aClassId, aName, aArrayToCopyTo, aArrayCount); }
-
-void ArtBeginTemplateType(uint16_t aDeriveFromTemplateId) { BeginType(1, aDeriveFromTemplateId); }
-void ArtAddTemplateMember(const char* aName, uint32_t aMemberType, uint32_t aArraySize) { AddTypeMember(1, aName, aMemberType, aArraySize); }
-void ArtAddTemplateMemberMetadata(const Meta* aMetadata, uint16_t aMetadataCount) { AddTypeMetadata(1, aMetadata, aMetadataCount); }
-void ArtEndTemplateType(const char* aName, uint16_t aTemplateId) { EndType(1, aName, aTemplateId); }
-bool ArtIsTemplateRegistered(uint16_t aTemplateId) { return FindType(ActiveRepo(), 1, aTemplateId) != NULL; }
-uint32_t ArtGetTemplateSizeByte(uint16_t aTemplateId) { return TypeSize(1, aTemplateId); }
-Type* ArtGetTemplateType(uint16_t aTemplateId) { return TypeOrFail(1, aTemplateId); }
-MemberInfo* ArtGetTemplateMemberByIndex(uint16_t aTemplateId, uint32_t aByteOffset) { return MemberAt(1, aTemplateId, aByteOffset); }
-uint32_t ArtGetTemplateMemberList(uint16_t aTemplateId, MemberInfo* aList, uint32_t aCount) { return MemberList(1, aTemplateId, aList, aCount); }
-uint16_t ArtGetTemplateMemberMetadata(uint16_t aTemplateId, const char* aName, Meta* aArrayToCopyTo, uint32_t aArrayCount) { return MemberMetadata(1, aTemplateId, aName, aArrayToCopyTo, aArrayCount); }
+#define TYPE_CALLS(aKind, aType) \
+    void ArtBegin##aType##Type(uint16_t aDeriveFrom##aType##Id) { BeginType(aKind, aDeriveFrom##aType##Id); } \
+    void ArtAdd##aType##Member(const char* aName, uint32_t aMemberType, uint32_t aArraySize) { AddTypeMember(aKind, aName, aMemberType, aArraySize); } \
+    void ArtAdd##aType##MemberMetadata(const Meta* aMetadata, uint16_t aMetadataCount) { AddTypeMetadata(aKind, aMetadata, aMetadataCount); } \
+    void ArtEnd##aType##Type(const char* aName, uint16_t a##aType##Id) { EndType(aKind, aName, a##aType##Id); } \
+    bool ArtIs##aType##Registered(uint16_t a##aType##Id) { return FindType(ActiveRepo(), aKind, a##aType##Id) != NULL; } \
+    uint32_t ArtGet##aType##SizeByte(uint16_t a##aType##Id) { Type* t = TypeOrFail(aKind, a##aType##Id); return t ? t->mSizeByte : 0; } \
+    Type* ArtGet##aType##Type(uint16_t a##aType##Id) { return TypeOrFail(aKind, a##aType##Id); } \
+    MemberInfo* ArtGet##aType##MemberByIndex(uint16_t a##aType##Id, uint32_t aByteOffset) { return MemberAt(aKind, a##aType##Id, aByteOffset); } \
+    uint32_t ArtGet##aType##MemberList(uint16_t a##aType##Id, MemberInfo* aList, uint32_t aCount) { return MemberList(aKind, a##aType##Id, aList, aCount); } \
+    uint16_t ArtGet##aType##MemberMetadata(uint16_t a##aType##Id, const char* aName, Meta* aArrayToCopyTo, uint32_t aArrayCount) { return MemberMetadata(aKind, a##aType##Id, aName, aArrayToCopyTo, aArrayCount); }
+TYPE_CALLS(0, Class)
+TYPE_CALLS(1, Template)
 
 void ArtAddTemplateFeature(const char* aName) { Type* lType = Building(1); if (lType) AddFeature(lType, aName); }
 

@@ -6,9 +6,7 @@ global using Xunit;
 
 namespace Access.Tests;
 
-/// <summary>
-/// Each test starts on a freshly initialized runtime with repository 0 active.
-/// </summary>
+// Each test starts on a freshly initialized runtime with repository 0 active.
 public abstract class EngineTest : IDisposable
 {
     protected EngineTest()
@@ -22,11 +20,14 @@ public abstract class EngineTest : IDisposable
 
     public void Dispose() => Capi.ArtShutdown();
 
-    protected static IntPtr Pin(byte[] aBytes) { IntPtr lNative = Marshal.AllocHGlobal(aBytes.Length + 1); Marshal.Copy(aBytes, 0, lNative, aBytes.Length); return lNative; }
-    protected static IntPtr Ids(params uint[] aIds) => Pin(aIds.SelectMany(BitConverter.GetBytes).ToArray());
+    protected static IntPtr Ids(params uint[] aIds) { IntPtr lNative = Marshal.AllocHGlobal(4 * aIds.Length + 4); Marshal.Copy(Array.ConvertAll(aIds, i => (int)i), 0, lNative, aIds.Length); return lNative; }
     protected static uint[] ReadIds(IntPtr aArray, uint aCount) => Enumerable.Range(0, (int)aCount).Select(i => (uint)Marshal.ReadInt32(aArray, 4 * i)).ToArray();
 
-    /// <summary>Registers class aId (named "C" + aId) from (name, type, array size) triples.</summary>
+    protected static Native.Reference Ref(uint aId) => new Native.Reference { mObjectId = aId };
+    protected delegate bool Relation(ref Native.Reference aFirst, ref Native.Reference aSecond);
+    protected static bool Holds(Relation aRelation, uint aFirst, uint aSecond) { var lFirst = Ref(aFirst); var lSecond = Ref(aSecond); return aRelation(ref lFirst, ref lSecond); }
+
+    // Registers class aId (named "C" + aId) from (name, type, array size) triples.
     protected static void Class(ushort aId, ushort aBaseId, params (string, MemberType, uint)[] aMembers)
     {
         Capi.ArtBeginClassType(aBaseId);

@@ -1,10 +1,6 @@
-/*
- * Marshals strings as NUL-terminated UTF-8 in both directions, for the entry points' string
- * parameters and for the string parameters of the delegates that native code calls back.
- */
+/* Marshals strings as NUL-terminated UTF-8 both ways: entry point parameters and callback parameters. */
 using System;
 using System.Runtime.InteropServices;
-using System.Text;
 
 namespace Access.Interop;
 
@@ -14,27 +10,16 @@ public class Utf8Marshaler : ICustomMarshaler
 
     public static ICustomMarshaler GetInstance(string aCookie) => mInstance;
 
-    public IntPtr MarshalManagedToNative(object aManagedObj)
-    {
-        if (aManagedObj == null)
-            return IntPtr.Zero;
-        byte[] lBytes = Encoding.UTF8.GetBytes((string)aManagedObj);
-        IntPtr lNative = Marshal.AllocHGlobal(lBytes.Length + 1);
-        Marshal.Copy(lBytes, 0, lNative, lBytes.Length);
-        Marshal.WriteByte(lNative, lBytes.Length, 0);
-        return lNative;
-    }
+    public IntPtr MarshalManagedToNative(object aManagedObj) => Marshal.StringToCoTaskMemUTF8((string)aManagedObj);
 
     public object MarshalNativeToManaged(IntPtr aNativeData) => FromNative(aNativeData);
 
-    public void CleanUpNativeData(IntPtr aNativeData) => Marshal.FreeHGlobal(aNativeData);
+    public void CleanUpNativeData(IntPtr aNativeData) => Marshal.FreeCoTaskMem(aNativeData);
 
     public void CleanUpManagedData(object aManagedObj) { }
 
     public int GetNativeDataSize() => -1;
 
-    /// <summary>
-    /// Decodes a NUL-terminated UTF-8 string that native code owns; a null pointer gives null.
-    /// </summary>
-    public static string FromNative(IntPtr aNativeData) => aNativeData == IntPtr.Zero ? null : Marshal.PtrToStringUTF8(aNativeData);
+    /// <summary>Decodes a NUL-terminated UTF-8 string that native code owns; a null pointer gives null.</summary>
+    public static string FromNative(IntPtr aNativeData) => Marshal.PtrToStringUTF8(aNativeData);
 }
