@@ -458,8 +458,9 @@ static WeakType Builtin(const char* aName, WeakType* aArgs, uint32_t aArgCount)
     if (!strcmp(aName, "str")) return String(ToText(a));
     if (!strcmp(aName, "int")) return Int(a.mType == WString ? strtoll(a.mString, NULL, 10) : (int64_t)Number(a), WInt);
     if (!strcmp(aName, "float")) return Float(a.mType == WString ? strtod(a.mString, NULL) : Number(a));
-    if (strchr("lu", *aName) != NULL && a.mType == WString)
+    if (strchr("lu", *aName))
     {
+        if (a.mType != WString) FAIL(None(), "%s takes a string", aName);
         if (*aName == 'l' && aName[1] == 'e') return Int(strlen(a.mString), WInt);
         char* lText = Keep(CopyText(a.mString));
         for (char* p = lText; *p; p++) *p = *aName == 'u' ? toupper((unsigned char)*p) : tolower((unsigned char)*p);

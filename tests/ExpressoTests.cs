@@ -41,6 +41,7 @@ public class ExpressoTests : EngineTest
         Capi.ArtExpressoBindMathFunctions();
         Capi.ArtExpressoBindStandardFunctions();
         Assert.Equal("ABC3", Run("upper(\"abc\") + str(len(lower(\"ABC\")))"));
+        Assert.Equal((0, "len takes a string"), (Capi.ArtExpressoExecute("len(5)").mType, Capi.ArtGetLastError()));
         Assert.Equal(2.0, Run("sqrt(max(abs(-4), min(1, 2)))"));
         Capi.ArtExpressoBind((n, a, c) => Int(2 * Marshal.ReadInt64(a, 8)), "twice");
         Assert.Equal(42L, Run("twice(21)"));
