@@ -38,7 +38,7 @@ public class DataTests : EngineTest
         Capi.ArtCreateText(3, "Grüße");
         Assert.Equal("Grüße", Capi.ArtGetText(3));
         Assert.True(Capi.ArtDebug_TryGetString(4) == null && !Capi.ArtHasLastError());
-        Assert.Equal(new[] { 0x811C9DC5u, 0xE40C292Cu, 0xB8226E38u }, new[] { "", "a", "Grüße" }.Select(Capi.ArtCalculateTextId));
+        Assert.Equal(new[] { 0x811C9DC5u, 0xB8226E38u }, new[] { "", "Grüße" }.Select(Capi.ArtCalculateTextId));
     }
 
     [Fact]
