@@ -72,6 +72,7 @@ static Ns* Root(void)
 
 static void SetValue(Var* aVar, const WeakType* aValue)
 {
+    if (aValue->mType == WString && aValue->mString == aVar->mValue.mString) return;
     free(aVar->mValue.mString);
     aVar->mValue = *aValue;
     if (aValue->mType == WString) aVar->mValue.mString = CopyText(aValue->mString);
@@ -476,7 +477,7 @@ static WeakType Builtin(const char* aName, WeakType* aArgs, uint32_t aArgCount)
 static bool BindAll(const char* aNames)
 {
     char lName[8];
-    for (const char* p = aNames; sscanf(p, "%7s", lName) == 1; p += strlen(lName) + 1) ArtExpressoBind(Builtin, lName);
+    for (const char* p = aNames; p && sscanf(p, "%7s", lName) == 1; p = strchr(p + 1, ' ')) ArtExpressoBind(Builtin, lName);
     return true;
 }
 

@@ -13,7 +13,7 @@ public class ExpressoTests : EngineTest
     [Fact]
     public void Expressions()
     {
-        Assert.Equal("n=16", Run("a = 2; \"n=\" + (a + 2) * 4"));
+        Assert.Equal("n=16", Run("a = 2; n = \"n=\" + (a + 2) * 4; n = n"));
         Assert.Equal(true, Run("\"abc\" < \"abd\" && !(1.5 < 1) || false"));
         Assert.Null(Run("1 / 0"));
         Capi.ArtExpressoSetStrictTyping(true);
@@ -38,6 +38,7 @@ public class ExpressoTests : EngineTest
     public void Functions()
     {
         Capi.ArtExpressoBindStringFunctions();
+        Assert.Null(Run("abs(1)"));
         Capi.ArtExpressoBindMathFunctions();
         Capi.ArtExpressoBindStandardFunctions();
         Assert.Equal("ABC3", Run("upper(\"abc\") + str(len(lower(\"ABC\")))"));
