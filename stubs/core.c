@@ -201,7 +201,7 @@ bool ArtSwitchRepository(uint8_t aRepositoryId)
 
 bool ArtIsRepositoryValid(void) { return ActiveRepo() != NULL; }
 bool ArtIsRepositoryActive(uint8_t aRepositoryId) { return gActive == aRepositoryId; }
-uint8_t ArtGetActiveRepositoryId(void) { return gActive < 0 ? 0 : (uint8_t)gActive; }
+uint8_t ArtGetActiveRepositoryId(void) { return gActive < 0 ? 0 : gActive; }
 
 /* Drops the texts or blobs of one region, or all of them for -1. */
 static void DropBlobs(Table* aTable, int aRegionId)

@@ -40,7 +40,7 @@ static WeakType None(void) { return (WeakType){ WNone }; }
 static WeakType Int(int64_t aValue, int aType) { return (WeakType){ aType, aValue, 0, NULL }; }
 static WeakType Float(double aValue) { return (WeakType){ WFloat, 0, aValue, NULL }; }
 static WeakType String(const char* aText) { return (WeakType){ WString, 0, 0, Keep(CopyText(aText)) }; }
-static double Number(WeakType aValue) { return aValue.mType == WFloat ? aValue.mFloat : (double)aValue.mInteger; }
+static double Number(WeakType aValue) { return aValue.mType == WFloat ? aValue.mFloat : aValue.mInteger; }
 static bool Truthy(WeakType aValue) { return aValue.mType == WString ? aValue.mString[0] != 0 : Number(aValue) != 0; }
 static int KindOf(WeakType aValue) { return aValue.mType == WFloat ? WInt : aValue.mType; }
 
@@ -129,7 +129,7 @@ static Ns* Parent(const char* aName, const char** aLeaf)
 {
     const char* lDot = strrchr(aName, '.');
     *aLeaf = lDot ? lDot + 1 : aName;
-    return FindNs(aName, lDot ? (size_t)(lDot - aName) : 0);
+    return FindNs(aName, lDot ? lDot - aName : 0);
 }
 
 static Var** VarSlot(Ns* aNs, const char* aLeaf)
