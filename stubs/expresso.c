@@ -230,7 +230,7 @@ static bool ParsePrimary(WeakType* aOut)
 {
     Skip();
     const char* lAt = gAt;
-    size_t lName = NameLength(gAt);
+    size_t lLength = NameLength(gAt);
     char* lEnd;
     *aOut = None();
     if (Accept("(")) return ParseAssign(aOut) && (Accept(")") || SyntaxError("')' expected", 1));
@@ -249,9 +249,9 @@ static bool ParsePrimary(WeakType* aOut)
         gAt = lEnd;
         return true;
     }
-    if (!lName) return SyntaxError(*gAt ? "unexpected character" : "unexpected end", 1);
-    gAt += lName;
-    char* lText = Keep(strndup(lAt, lName));
+    if (!lLength) return SyntaxError(*gAt ? "unexpected character" : "unexpected end", 1);
+    gAt += lLength;
+    char* lText = Keep(strndup(lAt, lLength));
     if (!strcmp(lText, "true") || !strcmp(lText, "false")) { *aOut = Int(*lText == 't', WBool); return true; }
     if (Accept("(")) return Call(lText, aOut);
     Var* lVar = FindVar(lText);
@@ -330,11 +330,11 @@ static bool ParseBinary(int aLevel, WeakType* aOut)
 static bool ParseAssign(WeakType* aOut)
 {
     const char* lAt = (Skip(), gAt);
-    size_t lName = NameLength(gAt);
-    gAt += lName;
-    if (lName && Accept("="))
+    size_t lLength = NameLength(gAt);
+    gAt += lLength;
+    if (lLength && Accept("="))
     {
-        char* lTarget = Keep(strndup(lAt, lName));
+        char* lTarget = Keep(strndup(lAt, lLength));
         if (gConst) { gAt = lAt; return SyntaxError("assignment in a constant expression", 2); }
         return ParseAssign(aOut) && (!gEval || SetVar(lTarget, aOut));
     }

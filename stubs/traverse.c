@@ -105,9 +105,9 @@ static bool ForEachValue(Traverse* aHandle, Repo* aRepo, Object* aObject, ValueF
         Type* lType = FindType(aRepo, k, k ? aObject->mTemplateId : aObject->mClassId);
         for (uint32_t m = 0; lType && m < lType->mMemberCount; m++)
         {
-            MemberInfo* i = &lType->mMembers[m].mInfo;
-            for (uint32_t e = 0; i->mType != MBool && e < i->mArraySize; e++)
-                lAll &= aVisit(aHandle, aRepo, aObject, k, &lType->mMembers[m], ReadU32(aObject->mData + lBase + i->mOffset + e * 4));
+            MemberInfo* lInfo = &lType->mMembers[m].mInfo;
+            for (uint32_t e = 0; lInfo->mType != MBool && e < lInfo->mArraySize; e++)
+                lAll &= aVisit(aHandle, aRepo, aObject, k, &lType->mMembers[m], ReadU32(aObject->mData + lBase + lInfo->mOffset + e * 4));
         }
         lBase = lType ? lType->mSizeByte : 0;
     }
